@@ -1,0 +1,17 @@
+using UnityEngine;
+using Tortavel.Kubiko.API;
+using Tortavel.ToolKit;
+
+public class ExternalLinksManager
+{
+
+	public static void Open(string url, bool inBrowser)
+	{
+		if (inBrowser)
+		{
+			Application.OpenURL(url);
+		}
+
+		SimpleSingleton<APIManager>.Instance.Analytics.LogExternalLink(url, inBrowser);
+	}
+}

@@ -1,0 +1,146 @@
+using Tortavel.ToolKit;
+using Tortavel.ToolKit.UserInterface;
+using Tortavel.Kubiko.Settings;
+using Tortavel.Kubiko.API;
+
+namespace Tortavel.Kubiko.UserInterface.Home
+{
+	public class UIMainMenuGroup : UIElementsGroup
+	{
+		#region SERIALIZED VARIABLES
+
+		[UnityEngine.SerializeField]
+		private UnityEngine.GameObject _playButton;
+	
+		[UnityEngine.SerializeField]
+		private UISprite _defaultAchievementIcon;
+	
+		[UnityEngine.SerializeField]
+		private UISprite _googleAchievementsIcon;
+		
+		[UnityEngine.SerializeField]
+		private UISprite _defaultLeaderboardIcon;
+	
+		[UnityEngine.SerializeField]
+		private UISprite _googleLeaderboardIcon;
+		
+		[UnityEngine.SerializeField]
+		private UISprite _defaultSyncIcon;
+	
+		[UnityEngine.SerializeField]
+		private UISprite _googleSyncIcon;
+
+		[UnityEngine.SerializeField]
+		private UISprite _syncButton;
+
+		[UnityEngine.SerializeField]
+		private UnityEngine.Collider2D _syncButtonCollider;
+
+		[UnityEngine.SerializeField]
+		private UISprite _googlePlusSprite;
+
+		[UnityEngine.SerializeField]
+		private UnityEngine.Collider2D _googlePlusButtonCollider;
+		
+		#endregion
+		
+		#region PRIVATE VARIABLES
+		
+		/// <summary>
+		/// This starts above the 2 s threshold, so the first Cycle refreshes the login buttons at
+		/// once.
+		/// </summary>
+		private float _lastGoogleCheck = 10.0f;
+		private bool _loggedIn = true;
+		
+		#endregion
+		
+		#region PUBLIC METHODS
+
+		public override void Cycle(float deltaTime)
+		{
+			base.Cycle(deltaTime);
+
+			_lastGoogleCheck += deltaTime;
+
+			// Sign-in is polled every 2 seconds. LoggedInToGoogle is always false outside Google
+			// Play builds.
+			if (_lastGoogleCheck > 2.0f)
+			{
+				UpdateLoginButtons(LoggedInToGoogle, true);
+				
+				_lastGoogleCheck = 0.0f;
+			}
+		}
+
+		/// <summary>
+		/// With init true, a signed-in player sees the sync button and not the Google+ button; a
+		/// signed-out player sees the reverse. With init false, both are hidden.
+		/// </summary>
+		private void UpdateLoginButtons(bool loggedIn, bool init)
+		{
+			_googlePlusSprite.enabled = (loggedIn) ? false : init;
+			_googlePlusButtonCollider.enabled = (loggedIn) ? false : init;
+			_syncButton.alpha = (!loggedIn || !init) ? 0.0f : 1.0f;
+			_syncButtonCollider.enabled = (!loggedIn) ? false : init;
+		}
+
+		public override float Show()
+		{
+			SimpleSingleton<APIManager>.Instance.Analytics.LogScreen(LogScreens.Menu);
+			
+			NGUITools.SetActive(_playButton, true);
+			
+			// Google Play builds swap the achievement, leaderboard and sync icons for the Google
+			// versions.
+			bool googleBuild = GoogleBuild;
+			
+			_defaultAchievementIcon.enabled = !googleBuild;
+			_googleAchievementsIcon.enabled = googleBuild;
+			
+			_defaultLeaderboardIcon.enabled = !googleBuild;
+			_googleLeaderboardIcon.enabled = googleBuild;
+			
+			_defaultSyncIcon.enabled = !googleBuild;
+			_googleSyncIcon.enabled = googleBuild;
+			
+			_googlePlusSprite.enabled = LoggedInToGoogle;
+			_googlePlusButtonCollider.enabled = LoggedInToGoogle;
+			
+			// This overrides the Google+ state set just above and shows the signed-in layout. The
+			// first Cycle poll then replaces it with the real sign-in state.
+			UpdateLoginButtons(true, true);
+			
+			return base.Show();
+		}
+
+		public override float Hide()
+		{
+			NGUITools.SetActive(_playButton, false);
+			
+			return base.Hide();
+		}
+
+		#endregion
+		
+		#region PROPERTIES
+
+		private bool GoogleBuild
+		{
+			get
+			{
+				return GlobalSettings.Instance.BuildType == BuildType.GooglePlay;
+			}
+		}
+		
+		private bool LoggedInToGoogle
+		{
+			get
+			{
+				return (GoogleBuild) && (SimpleSingleton<APIManager>.Instance.Score.LoggedIn);
+			}
+		}
+
+		#endregion
+	}
+}
