@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using Tortavel.Kubiko.Localisation;
-using Tortavel.Kubiko.Storage;
 using Tortavel.Kubiko.UserInterface.Popups;
-using Tortavel.Kubiko.Application;
 using Tortavel.Kubiko.API;
 using Tortavel.Kubiko.Data.PlayerData;
 using Tortavel.Kubiko.Settings;

@@ -143,7 +143,7 @@ namespace Tortavel.Kubiko.Gameplay
 
             if (coins > 0)
             {
-                PlayerDataManager.Instance.Wallet.AddCoins(coins);
+                PlayerDataManager.Instance.Wallet.AddCoins(coins, false);
             }
 
             UnlockNextLevel();

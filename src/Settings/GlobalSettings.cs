@@ -147,7 +147,7 @@ namespace Tortavel.Kubiko.Settings
         private void SetupDefaultBuild()
         {
             _gameDataSource = GameDataSourceType.SQLite;
-            _playerDataSource = PlayerDataSourceType.SerializedFile;
+            _playerDataSource = PlayerDataSourceType.SERIALIZED_FILE;
             _version = "1.2.2";
             _buildNumber = 545;
             _saveGameFilename = "kubiko_100a.kub";

@@ -3,12 +3,12 @@ using Tortavel.Kubiko.Gameplay;
 using Tortavel.Kubiko.UserInterface.Home.Groups;
 using Tortavel.Kubiko.Helpers.ScenesManager;
 using Tortavel.ToolKit;
+using Tortavel.ToolKit.UserInterface;
 using Tortavel.Kubiko.API;
 using Tortavel.Kubiko.UserInterface.Popups;
 using Tortavel.Kubiko.UserInterface.Home.Elements;
 using Tortavel.Kubiko.Data.PlayerData;
 using Tortavel.Kubiko.Settings;
-using Tortavel.Kubiko.Storage;
 
 namespace Tortavel.Kubiko.UserInterface.Home {
 	public class UIHomeScreenController : UIScreenController {

@@ -4,7 +4,6 @@ using UnityEngine;
 using Tortavel.Kubiko.Settings;
 using Tortavel.ToolKit;
 using Tortavel.ToolKit.UserInterface;
-using Tortavel.ToolKit.UserInterface.Transitions;
 using Tortavel.Kubiko.UserInterface.Popups;
 using Tortavel.Kubiko.Localisation;
 using Tortavel.Kubiko.Data.GameData;
@@ -12,7 +11,6 @@ using Tortavel.Kubiko.UserInterface.Home.Elements;
 using Tortavel.Kubiko.Data.GameData.Models;
 using Tortavel.Kubiko.Data.PlayerData;
 using Tortavel.Kubiko.API;
-using Tortavel.Kubiko.Utils;
 
 namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 	public class UIPuzzleSelectionGroup : UIElementsGroup {

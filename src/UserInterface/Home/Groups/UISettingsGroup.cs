@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Tortavel.ToolKit;
 using Tortavel.ToolKit.UserInterface;
-using Tortavel.ToolKit.UserInterface.Transitions;
 using Tortavel.Kubiko.UserInterface.Popups;
 using Tortavel.Kubiko.Localisation;
 using Tortavel.Kubiko.Audio;

@@ -1,0 +1,7 @@
+namespace Tortavel.Kubiko.Data.GameData.Adapters
+{
+    public interface IGameDataAdapter
+    {
+        GameData LoadGameData();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Tortavel.Kubiko.Data.PlayerData.Models
+{
+	public enum WalletTransactionType
+	{
+		Debit,
+		Credit
+	}
+}

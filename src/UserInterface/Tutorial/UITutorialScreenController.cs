@@ -1,0 +1,37 @@
+using UnityEngine;
+using Tortavel.ToolKit.UserInterface;
+using Tortavel.Kubiko.Helpers.ScenesManager;
+
+namespace Tortavel.Kubiko.UserInterface.Tutorial
+{
+	/// <summary>
+	/// The Tutorial scene: shows the general tutorial, and going on leads to the scene that
+	/// waits for it.
+	/// </summary>
+	public class UITutorialScreenController : UIScreenController
+	{
+		[SerializeField] private UIElementsGroup _tutorialGroup;
+
+		protected override void Init()
+		{
+			if (!Initialized)
+			{
+				AddGroup(_tutorialGroup);
+			}
+			base.Init();
+			Show();
+		}
+
+		public void OnContinueButtonClick()
+		{
+			Hide();
+			ScenesManager.Instance.ShowNextSceneAfterTutorial();
+		}
+
+		protected override bool OnAndroidBackButton()
+		{
+			OnContinueButtonClick();
+			return true;
+		}
+	}
+}
