@@ -1,6 +1,7 @@
 using UnityEngine;
 using Tortavel.ToolKit.UserInterface;
 using Tortavel.Kubiko.Helpers.ScenesManager;
+using Tortavel.Kubiko.Localisation;
 
 namespace Tortavel.Kubiko.UserInterface.Tutorial
 {
@@ -11,12 +12,14 @@ namespace Tortavel.Kubiko.UserInterface.Tutorial
 	public class UITutorialScreenController : UIScreenController
 	{
 		[SerializeField] private UIElementsGroup _tutorialGroup;
+		[SerializeField] private UILabel _text;
 
 		protected override void Init()
 		{
 			if (!Initialized)
 			{
 				AddGroup(_tutorialGroup);
+				_text.text = LocalisationManager.Instance.Get("TUTORIAL_GENERAL", LocalisationPages.Tutorial);
 			}
 			base.Init();
 			Show();
