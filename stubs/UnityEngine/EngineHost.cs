@@ -10,15 +10,15 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        private static readonly List<GameObject> _objects = new List<GameObject>();
-        private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        private static readonly HashSet<Component> _started = new HashSet<Component>();
-        private static readonly HashSet<Behaviour> _awake = new HashSet<Behaviour>();
-        private static readonly List<Object> _destroyQueue = new List<Object>();
-        private static readonly List<Component> _pendingAwake = new List<Component>();
-        private static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
-        private static readonly List<string> _sceneOrder = new List<string>();
-        private static readonly Dictionary<string, Func<GameObject>> _prefabs = new Dictionary<string, Func<GameObject>>();
+        private static List<GameObject> _objects = new List<GameObject>();
+        private static List<Coroutine> _coroutines = new List<Coroutine>();
+        private static HashSet<Component> _started = new HashSet<Component>();
+        private static HashSet<Behaviour> _awake = new HashSet<Behaviour>();
+        private static List<Object> _destroyQueue = new List<Object>();
+        private static List<Component> _pendingAwake = new List<Component>();
+        private static Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
+        private static List<string> _sceneOrder = new List<string>();
+        private static Dictionary<string, Func<GameObject>> _prefabs = new Dictionary<string, Func<GameObject>>();
         private static int _building;
         private static string _sceneToLoad;
         private static int _frame;

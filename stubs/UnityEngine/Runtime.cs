@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<KeyCode> _pressed = new HashSet<KeyCode>();
+        private static HashSet<KeyCode> _pressed = new HashSet<KeyCode>();
 
         public static bool GetKeyDown(KeyCode key)
         {
