@@ -174,24 +174,19 @@ namespace Host
                 section = new List<string>();
                 sections.Add(new KeyValuePair<string, List<string>>(gameObject.name, section));
             }
-            if (section == null)
-            {
-                return;
-            }
-
             UILevelButton level = gameObject.GetComponent<UILevelButton>();
-            if (level != null)
+            if (level != null && section != null)
             {
                 section.Add(LevelButton(node));
                 return;
             }
             UILabel label = gameObject.GetComponent<UILabel>();
-            if (label != null && label.enabled && label.alpha > 0f && label.text.Length > 0)
+            if (section != null && label != null && label.enabled && label.alpha > 0f && label.text.Length > 0)
             {
                 section.Add(gameObject.name + ": " + label.text);
             }
             UISprite sprite = gameObject.GetComponent<UISprite>();
-            if (sprite != null && sprite.alpha > 0f && sprite.alpha < 1f && gameObject.GetComponent<UIPagesNavigationButton>() == null)
+            if (section != null && sprite != null && sprite.alpha > 0f && sprite.alpha < 1f && gameObject.GetComponent<UIPagesNavigationButton>() == null)
             {
                 section.Add(gameObject.name + " (dimmed)");
             }

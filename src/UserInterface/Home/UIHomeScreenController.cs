@@ -59,6 +59,7 @@ namespace Tortavel.Kubiko.UserInterface.Home {
 				
 				Show ();
 				if (ScenesManager.Instance.GetLevelpackData().ShowOnHomeScreen) {
+					_state = State.LevelSelection;
 					ShowPuzzleSelection(
 						ScenesManager.Instance.GetLevelpackData().GetLevelpackID(),
 						0.0f,

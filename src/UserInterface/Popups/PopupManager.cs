@@ -32,8 +32,8 @@ namespace Tortavel.Kubiko.UserInterface.Popups
 		public PopupConfirm ShowPopupHintUseConfirm(Action ConfirmHandler, Action CancelHandler, string header, int price, int balance)
 		{
 			PopupConfirm popup = ShowConfirm(ConfirmHandler, CancelHandler, header, null);
-			AddLabel(popup, "Price", string.Format(Text("POPUP_PRICE"), price));
-			AddLabel(popup, "Balance", string.Format(Text("POPUP_BALANCE"), balance));
+			AddLabel(popup, "Price", string.Format(Text("POPUP_COINS"), price));
+			AddLabel(popup, "Balance", string.Format(Text("POPUP_COINS"), balance));
 			return popup;
 		}
 
@@ -100,7 +100,7 @@ namespace Tortavel.Kubiko.UserInterface.Popups
 			PopupCoinsShop popup = Create<PopupCoinsShop>("POPUP_COINS_SHOP_HEADER");
 			foreach (StoreItemType item in Enum.GetValues(typeof(StoreItemType)))
 			{
-				AddLabel(popup, item.ToString(), string.Format(Text("POPUP_COINS_PACK"), GameDataManager.Instance.GetCoinsForPurchase(item)));
+				AddLabel(popup, item.ToString(), string.Format(Text("POPUP_COINS"), GameDataManager.Instance.GetCoinsForPurchase(item)));
 			}
 			popup.Show();
 			return popup;
