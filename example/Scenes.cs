@@ -104,6 +104,9 @@ namespace Host
             Camera camera = (Camera)Get(crane, "_camera");
             Set(ui, "_screenshotTaker", camera.gameObject.AddComponent<AndroidScreenshot>());
             Wire(ui);
+            Transform pauseMenu = ((Component)Get(ui, "_pauseMenuGroup")).transform;
+            ((Component)Get(ui, "_soundButtonIcon")).transform.parent = pauseMenu;
+            ((Component)Get(ui, "_musicButtonIcon")).transform.parent = pauseMenu;
 
             Engine engine = Make<Engine>("Engine", null);
             Set(engine, "_puzzle", puzzle);

@@ -180,13 +180,21 @@ namespace Host
                 section.Add(LevelButton(node));
                 return;
             }
+            if (section != null && element != null && gameObject.transform.childCount == 0)
+            {
+                section.Add(gameObject.name);
+            }
             UILabel label = gameObject.GetComponent<UILabel>();
             if (section != null && label != null && label.enabled && label.alpha > 0f && label.text.Length > 0)
             {
                 section.Add(gameObject.name + ": " + label.text);
             }
             UISprite sprite = gameObject.GetComponent<UISprite>();
-            if (section != null && sprite != null && sprite.alpha > 0f && sprite.alpha < 1f && gameObject.GetComponent<UIPagesNavigationButton>() == null)
+            if (section != null && sprite != null && sprite.alpha > 0f && gameObject.name.StartsWith("_star"))
+            {
+                section.Add(gameObject.name);
+            }
+            else if (section != null && sprite != null && sprite.alpha > 0f && sprite.alpha < 1f && gameObject.GetComponent<UIPagesNavigationButton>() == null)
             {
                 section.Add(gameObject.name + " (dimmed)");
             }

@@ -8,11 +8,13 @@ namespace Tortavel.Kubiko.Gameplay
     /// One turn of a group of slices (every slice for group -1) by a number of quarter turns.
     /// The first Update uncovers the faces between the turning slices and the rest, the next ones
     /// turn the vertices (all at once when not animated), and the last one turns the voxel array.
-    /// Three Update calls finish a turn that is not animated.
+    /// Three Update calls finish a turn that is not animated. The speed modifier scales the time a
+    /// quarter turn takes: hints and reverts pass 1 / turns to undo (at least 0.2), so long
+    /// histories unwind quickly.
     /// </summary>
     public class PuzzleRotation
     {
-        private const float degreesPerSecond = 360f;
+        private const float quarterTurnDuration = 0.25f;
 
         private enum State
         {
@@ -76,7 +78,7 @@ namespace Tortavel.Kubiko.Gameplay
 
                 case State.Turning:
                     float target = 90f * _steps;
-                    float step = _animated ? dt * degreesPerSecond * _speedModifier : target;
+                    float step = _animated ? dt * 90f / (quarterTurnDuration * _speedModifier) : target;
                     step = Mathf.Min(step, target - _angle);
                     foreach (int slice in _slices)
                     {
