@@ -1,7 +1,8 @@
 // Plain stand-ins for the online services the game's own API classes call: analytics (Unity
 // Analytics), billing (Unity IAP), sign-in, achievements and leaderboards (Google Play Games
 // through UnityEngine.Social) and cloud saves. None of these services is here: analytics events
-// are printed, the billing stand-in always answers "not paid", and no player is ever signed in.
+// are printed, the billing stand-in always answers "not paid", and no player is ever signed in
+// (only a test hands in another store backend or local user).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,7 +60,7 @@ namespace UnityEngine.SocialPlatforms
             Console.WriteLine("[cloud] saved games: no signed-in player");
         }
 
-        public static bool Save(string name, string data)
+        public static bool Save(string name)
         {
             Console.WriteLine("[cloud] " + name + " not uploaded: no signed-in player");
             return false;
@@ -85,7 +86,7 @@ namespace UnityEngine
             }
         }
 
-        public static ILocalUser localUser { get; } = new NoAccount();
+        public static ILocalUser localUser { get; set; } = new NoAccount();
 
         public static void ShowAchievementsUI()
         {

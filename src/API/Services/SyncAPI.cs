@@ -22,7 +22,7 @@ namespace Tortavel.Kubiko.API.Services
 		{
 			if (PlayerDataManager.Instance.Data.UseDataSync && (Uses(APIs.GoogleGameServices) || Uses(APIs.AppleICloud)))
 			{
-				SavedGames.Save(GlobalSettings.Instance.API.ICloudFilename, GlobalSettings.Instance.SaveGameFilename);
+				SavedGames.Save(GlobalSettings.Instance.API.ICloudFilename);
 			}
 		}
 	}
