@@ -140,7 +140,7 @@ namespace Game.Tests
                 Assert.Equal(2, mode.ConvertTimeToStars(130f, 0, 0, 20));
                 Assert.Equal(500 - 2 * 20 - 5 * 3, mode.ConvertTimeToScore(20f, 0, 3, 0));
                 Assert.Equal(100, mode.ConvertTimeToScore(1000f, 3, 30, 0));
-                Assert.Equal(20 - 2 - 5, mode.ConvertTimeToCoins(20f, 1, 3, 0));
+                Assert.Equal(30 - 2 - 5, mode.ConvertTimeToCoins(20f, 1, 3, 0));
                 Assert.Equal(0, mode.ConvertTimeToCoins(1000f, 0, 0, 0));
             }
         }

@@ -194,7 +194,7 @@ namespace Game.Tests
                 Assert.Contains("[_puzzleCompleteGroup]", results);
                 Assert.Contains("_levelName: Crate", results);
                 Assert.Contains("_star3", results);
-                int coins = 30 + 20 - Mathf.CeilToInt(Mathf.FloorToInt(Puzzle.Time) * 0.1f) - 10;
+                int coins = 30 + 30 - Mathf.CeilToInt(Mathf.FloorToInt(Puzzle.Time) * 0.1f) - 10;
                 Assert.Equal(coins, Player.Wallet.Coins);
                 Assert.Contains("_score: " + Player.Data.GetScoreForLevelInGameMode(101, 1), results);
                 Assert.Contains("_time: 00:0" + Mathf.FloorToInt(Puzzle.Time), results);
