@@ -26,11 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Destroy(Object obj, float delay)
-        {
-            Destroy(obj);
-        }
-
         public static Object Instantiate(Object original)
         {
             GameObject prefab = original as GameObject;
@@ -39,11 +34,6 @@ namespace UnityEngine
                 throw new NotSupportedException("Only registered prefabs can be instantiated here.");
             }
             return EngineHost.Build(prefab._factory);
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate((Object)original);
         }
 
         public override string ToString()
@@ -62,10 +52,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -78,11 +64,6 @@ namespace UnityEngine
         {
             this.name = name;
             _factory = factory;
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public Transform transform
@@ -350,11 +331,6 @@ namespace UnityEngine
         public int childCount
         {
             get { return _children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return _children[index];
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
