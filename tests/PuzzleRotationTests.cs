@@ -43,7 +43,10 @@ namespace Game.Tests
         private static void Turn(VoxelsData data, RotationAxis axis, int direction, int group, bool animated)
         {
             PuzzleRotation rotation = new PuzzleRotation(axis, direction, 1, group, Slices, data, animated, 1, false, true, true);
-            int updates = 0;
+            rotation.Update(1f / 60f, data);
+            int uncovered = animated && group == 1 ? 4 : 0;
+            Assert.Equal((6 + uncovered) * data.Size * data.Size * 4, data.Vertices.Length);
+            int updates = 1;
             while (!rotation.Complete)
             {
                 rotation.Update(1f / 60f, data);

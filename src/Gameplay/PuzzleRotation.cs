@@ -144,18 +144,15 @@ namespace Tortavel.Kubiko.Gameplay
             int last = _slices[_slices.Length - 1];
             SetBorders(data, first - 1, true, false);
             SetBorders(data, last + 1, false, true);
-            if (first > 0 || last < data.Size - 1)
+            // The turning edge slices show their faces towards the neighbouring slices.
+            if (first == last)
             {
-                // The turning edge slices show the face towards the neighbouring slice.
-                if (first == last)
-                {
-                    SetBorders(data, first, last < data.Size - 1, first > 0);
-                }
-                else
-                {
-                    SetBorders(data, first, false, first > 0);
-                    SetBorders(data, last, last < data.Size - 1, false);
-                }
+                SetBorders(data, first, last < data.Size - 1, first > 0);
+            }
+            else
+            {
+                SetBorders(data, first, false, first > 0);
+                SetBorders(data, last, last < data.Size - 1, false);
             }
             data.FillMeshData();
         }
