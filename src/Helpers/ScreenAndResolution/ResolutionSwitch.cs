@@ -49,7 +49,7 @@ namespace Tortavel.Kubiko.Helpers.ScreenAndResolution
 	}
 
 	/// <summary>
-	/// Picks the asset resolution from the screen size: SD below 960 pixels of height, SHD from
+	/// Picks the asset resolution from the screen's longer side: SD below 960 pixels, SHD from
 	/// 1920, HD between. The scale is relative to HD.
 	/// </summary>
 	public static class ResolutionSwitch
