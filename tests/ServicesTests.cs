@@ -157,6 +157,9 @@ namespace Game.Tests
                 Assert.Contains("[url] " + GlobalSettings.Instance.StoreURL, game.Output);
                 Assert.Equal(coins + 100, Player.Wallet.Coins);
                 Assert.Equal(1, ScenesManager.Instance.GetLevelpackData().GetLevelIndex());
+                Tortavel.Kubiko.UserInterface.Popups.PopupManager.Instance.ShowRateMePopup(LogScreens.LevelSelection);
+                game.Run("click PopupRateMe OnRateButtonClick");
+                Assert.Equal(coins + 100, Player.Wallet.Coins);
 
                 for (int i = 0; i < 4; i++)
                 {

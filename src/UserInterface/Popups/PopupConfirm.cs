@@ -3,8 +3,8 @@ using System;
 namespace Tortavel.Kubiko.UserInterface.Popups
 {
 	/// <summary>
-	/// A question with confirm and cancel buttons; without a cancel handler it is a message with
-	/// one button.
+	/// A question with confirm and cancel buttons, or a message; either button closes it and then
+	/// calls its handler.
 	/// </summary>
 	public class PopupConfirm : Popup
 	{
@@ -15,7 +15,6 @@ namespace Tortavel.Kubiko.UserInterface.Popups
 		{
 			_confirmHandler = ConfirmHandler;
 			_cancelHandler = CancelHandler;
-			_skippable = CancelHandler != null;
 		}
 
 		public void OnConfirmButtonClick()
@@ -26,12 +25,6 @@ namespace Tortavel.Kubiko.UserInterface.Popups
 		public void OnCancelButtonClick()
 		{
 			Close(_cancelHandler);
-		}
-
-		public override bool HandleAndroidBackButton()
-		{
-			OnCancelButtonClick();
-			return true;
 		}
 
 		protected override void ClearHandlers()

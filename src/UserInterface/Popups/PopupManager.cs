@@ -109,7 +109,7 @@ namespace Tortavel.Kubiko.UserInterface.Popups
 		private PopupConfirm ShowConfirm(Action ConfirmHandler, Action CancelHandler, string header, string text)
 		{
 			PopupConfirm popup = Create<PopupConfirm>(header);
-			popup.Setup(ConfirmHandler, CancelHandler ?? (() => { }));
+			popup.Setup(ConfirmHandler, CancelHandler);
 			if (text != null)
 			{
 				AddLabel(popup, "Text", Text(text));
