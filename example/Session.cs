@@ -174,34 +174,46 @@ namespace Host
                 section = new List<string>();
                 sections.Add(new KeyValuePair<string, List<string>>(gameObject.name, section));
             }
-            UILevelButton level = gameObject.GetComponent<UILevelButton>();
-            if (level != null && section != null)
+            if (section != null && !Describe(gameObject, element, section))
             {
-                section.Add(LevelButton(node));
                 return;
-            }
-            if (section != null && element != null && gameObject.transform.childCount == 0)
-            {
-                section.Add(gameObject.name);
-            }
-            UILabel label = gameObject.GetComponent<UILabel>();
-            if (section != null && label != null && label.enabled && label.alpha > 0f && label.text.Length > 0)
-            {
-                section.Add(gameObject.name + ": " + label.text);
-            }
-            UISprite sprite = gameObject.GetComponent<UISprite>();
-            if (section != null && sprite != null && sprite.alpha > 0f && gameObject.name.StartsWith("_star"))
-            {
-                section.Add(gameObject.name);
-            }
-            else if (section != null && sprite != null && sprite.alpha > 0f && sprite.alpha < 1f && gameObject.GetComponent<UIPagesNavigationButton>() == null)
-            {
-                section.Add(gameObject.name + " (dimmed)");
             }
             foreach (Transform child in node)
             {
                 Print(child, section, sections);
             }
+        }
+
+        /// <summary>
+        /// Adds what the object shows: a level button's state, an element without children, a
+        /// label's text, a star, a dimmed sprite. False when its children are described with it.
+        /// </summary>
+        private static bool Describe(GameObject gameObject, UIElement element, List<string> section)
+        {
+            if (gameObject.GetComponent<UILevelButton>() != null)
+            {
+                section.Add(LevelButton(gameObject.transform));
+                return false;
+            }
+            if (element != null && gameObject.transform.childCount == 0)
+            {
+                section.Add(gameObject.name);
+            }
+            UILabel label = gameObject.GetComponent<UILabel>();
+            if (label != null && label.enabled && label.alpha > 0f && label.text.Length > 0)
+            {
+                section.Add(gameObject.name + ": " + label.text);
+            }
+            UISprite sprite = gameObject.GetComponent<UISprite>();
+            if (sprite != null && sprite.alpha > 0f && gameObject.name.StartsWith("_star"))
+            {
+                section.Add(gameObject.name);
+            }
+            else if (sprite != null && sprite.alpha > 0f && sprite.alpha < 1f && gameObject.GetComponent<UIPagesNavigationButton>() == null)
+            {
+                section.Add(gameObject.name + " (dimmed)");
+            }
+            return true;
         }
 
         private static string LevelButton(Transform button)
