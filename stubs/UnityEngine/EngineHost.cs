@@ -54,7 +54,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("No scene named " + name);
             }
-            foreach (GameObject obj in _objects.Where(o => o.transform.parent == null).ToList())
+            foreach (GameObject obj in Roots())
             {
                 DestroyNow(obj);
             }
