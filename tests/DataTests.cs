@@ -22,26 +22,35 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void D1_ProgressSurvivesARestart()
+        public void D1_ProgressPlayedThroughTheScenesSurvivesAStop()
         {
+            const string Selection = "click UIPuzzleSelectionGroup ";
+            const string Hint = "click UIGameScreenController OnHintButtonClick";
+            const string Confirm = "click PopupConfirm OnConfirmButtonClick";
             string folder;
             using (TestGame game = new TestGame())
             {
                 folder = game.DataFolder;
-                Player.Wallet.AddCoins(25, false);
-                Player.CompleteLevel(101, 1, 20f, NoHints, 3, 0);
-                Player.UnlockLevel(102);
-                Player.UnlockLevelPack(3, false, false);
-                AudioManager.Instance.ToggleSound();
-                Player.ChangeLanguage(LanguageCode.DE, false);
-                Player.MarkTutorialAsCompleted(TutorialManager.UndoTutorial);
-                Player.Save();
+                game.Run("click UIHomeScreenController OnSettingsButtonClick", "click UISettingsGroup OnSoundButtonClick",
+                    "click UISettingsGroup OnLocalisationButtonClick", "click UILocalisationGroup OnDEButtonClick", "wait 1",
+                    "click UIHomeScreenController OnPlayButtonClick", "wait 2",
+                    Selection + "OnNextPageButtonClick", Selection + "OnNextPageButtonClick", Selection + "OnNextPageButtonClick",
+                    Selection + "OnPuzzlePackButtonClick", "click PopupRateMe OnRateButtonClick",
+                    Selection + "OnPreviousPageButtonClick", Selection + "OnPuzzlePackButtonClick", Confirm,
+                    Selection + "OnPreviousPageButtonClick", Selection + "OnPreviousPageButtonClick", Selection + "OnPuzzlePackButtonClick", "wait 1",
+                    "click UILevelButton OnClick", "wait 1.2", "click UITutorialScreenController OnContinueButtonClick", "wait 5",
+                    "drag 320 568 520 568", "wait 1");
+                Assert.Contains("[_tutorialGroup]\n  _undoTutorial", game.Show());
+                game.Run(Hint, Confirm, "wait 3", Hint, Confirm, "wait 4");
+                Assert.Contains("[_tutorialGroup]\n  _shareTutorial", game.Show());
+                Assert.Equal(89, Player.Wallet.Coins);
             }
 
             using (TestGame game = new TestGame(folder))
             {
-                Assert.Equal(75, Player.Wallet.Coins);
-                Assert.True(Player.IsLevelWithIDCompletedInGameModeWithID(101, 1));
+                Assert.False(Player.FirstLaunch);
+                Assert.Contains("[ads] interstitial shown: bootup", game.Output);
+                Assert.Equal(89, Player.Wallet.Coins);
                 Assert.Equal(3, Player.GetNumberOfStarsForLevelInGameMode(101, 1));
                 Assert.True(Player.IsLevelWithIDUnlocked(102));
                 Assert.False(Player.IsLevelWithIDUnlocked(103));
@@ -51,9 +60,9 @@ namespace Game.Tests
                 Assert.True(AudioManager.Instance.IsMusicEnabled());
                 Assert.Equal(LanguageCode.DE, Player.Data.GetCurrentLanguage());
                 Assert.True(Player.IsTutorialCompleted(TutorialManager.UndoTutorial));
+                Assert.True(Player.IsTutorialCompleted(TutorialManager.SharingTutorial));
                 Assert.False(Player.IsTutorialCompleted(TutorialManager.HintTutorial));
                 Assert.Equal(1, Player.Data.UnlockedAchievements.Count(id => id == 1));
-                Assert.Contains("_coinsBalance: 75", game.Show());
             }
         }
 

@@ -188,6 +188,7 @@ namespace Tortavel.Kubiko.Data.PlayerData
 		public void MarkTutorialAsCompleted(int tutorial)
 		{
 			_data.MarkTutorialAsCompleted(tutorial);
+			Save();
 		}
 
 		#endregion
@@ -211,6 +212,7 @@ namespace Tortavel.Kubiko.Data.PlayerData
 		public void RegisterLaunch()
 		{
 			_data.RegisterLaunch();
+			Save();
 		}
 
 		public void UnlockPromo()
