@@ -131,6 +131,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void G2_ADragFromAGridLineTurnsTheSliceOfTheFrontVoxelUnderIt()
+        {
+            const string Undo = "click UIGameScreenController OnUndoButtonClick";
+            using (TestGame game = Level(1, 0, 3))
+            {
+                game.Run("drag 330 364 330 564", "wait 0.5");
+                Rotation beside = History.Last();
+                game.Run(Undo, "wait 1", "drag 320 364 320 564", "wait 0.5");
+                Assert.Equivalent(beside, History.Last());
+                game.Run(Undo, "wait 1", "drag 320 400 320 600", "wait 0.5");
+                Assert.Equivalent(beside, History.Last());
+            }
+        }
+
+        [Fact]
         public void G2_AtNoRotationsLeftThePuzzleTurnsBackToItsScramble()
         {
             using (TestGame game = Level(1, 0))

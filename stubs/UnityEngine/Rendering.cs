@@ -53,6 +53,10 @@ namespace UnityEngine
             return hit;
         }
 
+        // Within this much of an edge a point counts as inside, so that a ray along an edge
+        // shared by two triangles does not slip between them through rounding.
+        private const float EdgeTolerance = 1e-4f;
+
         // Moller-Trumbore ray and triangle test, both faces.
         private static bool Intersect(Ray ray, Vector3 a, Vector3 b, Vector3 c, out float t)
         {
@@ -68,13 +72,13 @@ namespace UnityEngine
             float inv = 1f / det;
             Vector3 s = ray.origin - a;
             float u = Vector3.Dot(s, p) * inv;
-            if (u < 0 || u > 1)
+            if (u < -EdgeTolerance || u > 1 + EdgeTolerance)
             {
                 return false;
             }
             Vector3 q = Vector3.Cross(s, e1);
             float v = Vector3.Dot(ray.direction, q) * inv;
-            if (v < 0 || u + v > 1)
+            if (v < -EdgeTolerance || u + v > 1 + EdgeTolerance)
             {
                 return false;
             }
