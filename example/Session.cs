@@ -97,7 +97,8 @@ namespace Host
         }
 
         /// <summary>
-        /// What an NGUI button does: calls the method on the n-th active component of that type.
+        /// What an NGUI button does: calls the method on the n-th active component of that type,
+        /// when neither it nor a group or element above it is hidden.
         /// </summary>
         public void Click(string target, string method, bool? argument)
         {
@@ -108,6 +109,14 @@ namespace Host
             {
                 Console.WriteLine("no active " + target);
                 return;
+            }
+            for (Transform node = component.transform; node != null; node = node.parent)
+            {
+                if (Hidden(node.gameObject))
+                {
+                    Console.WriteLine(target + " is not shown");
+                    return;
+                }
             }
             MethodInfo info = component.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (info == null)
@@ -163,13 +172,12 @@ namespace Host
             {
                 return;
             }
-            UIElementsGroup group = gameObject.GetComponent<UIElementsGroup>();
-            UIElement element = gameObject.GetComponent<UIElement>();
-            if ((group != null && !group.Visible) || (element != null && !element.Visible))
+            if (Hidden(gameObject))
             {
                 return;
             }
-            if (group != null || gameObject.GetComponent<UIScreenController>() != null)
+            UIElement element = gameObject.GetComponent<UIElement>();
+            if (gameObject.GetComponent<UIElementsGroup>() != null || gameObject.GetComponent<UIScreenController>() != null)
             {
                 section = new List<string>();
                 sections.Add(new KeyValuePair<string, List<string>>(gameObject.name, section));
@@ -182,6 +190,16 @@ namespace Host
             {
                 Print(child, section, sections);
             }
+        }
+
+        /// <summary>
+        /// A group or element that is not visible hides itself and what lies under it.
+        /// </summary>
+        private static bool Hidden(GameObject gameObject)
+        {
+            UIElementsGroup group = gameObject.GetComponent<UIElementsGroup>();
+            UIElement element = gameObject.GetComponent<UIElement>();
+            return (group != null && !group.Visible) || (element != null && !element.Visible);
         }
 
         /// <summary>

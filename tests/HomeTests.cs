@@ -102,6 +102,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClickOnWhatIsNotShownDoesNothing()
+        {
+            using (TestGame game = new TestGame())
+            {
+                game.Run(Previous, "click UIHomeScreenController OnSettingsButtonClick", OpenPack, "click UISettingsGroup OnBackButtonClick", Play, OpenPack);
+                Assert.Equal(3, game.Output.Split("UIPuzzleSelectionGroup is not shown").Length - 1);
+                game.Run("wait 2", OpenPack, "wait 1");
+                Assert.Contains("level 1: open 1", game.Show());
+            }
+        }
+
+        [Fact]
         public void H4_ALevelOpensThroughTheTutorialTheFirstTimeThenStraightAway()
         {
             using (TestGame game = new TestGame())
