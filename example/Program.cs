@@ -11,7 +11,7 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".kubiko-example");
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".voxel-puzzle-example");
             int? seed = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {

@@ -7,12 +7,12 @@ using UnityEngine;
 namespace Tortavel.Kubiko.Data.GameData.Adapters
 {
     /// <summary>
-    /// Reads the game content from the SQLite database that ships as the resource GameData/kubiko.
+    /// Reads the game content from the SQLite database that ships as the resource GameData/content.
     /// The driver needs a file, so the resource is copied to a temporary file first.
     /// </summary>
     public class GameDataSQLiteAdapter : IGameDataAdapter
     {
-        private const string databaseResource = "GameData/kubiko";
+        private const string databaseResource = "GameData/content";
 
         public GameData LoadGameData()
         {
@@ -22,7 +22,7 @@ namespace Tortavel.Kubiko.Data.GameData.Adapters
                 return null;
             }
 
-            string path = Path.Combine(Path.GetTempPath(), "kubiko_" + Guid.NewGuid().ToString("N") + ".db");
+            string path = Path.Combine(Path.GetTempPath(), "game_content_" + Guid.NewGuid().ToString("N") + ".db");
             File.WriteAllBytes(path, database.bytes);
             try
             {
