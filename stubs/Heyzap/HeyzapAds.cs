@@ -60,11 +60,6 @@ namespace Heyzap
 
     public static class HZBannerAd
     {
-        public static void Show(string position)
-        {
-            Console.WriteLine("[ads] banner shown at the " + position);
-        }
-
         public static void Hide()
         {
             Console.WriteLine("[ads] banner hidden");

@@ -212,11 +212,6 @@ namespace UnityEngine
         {
             return _gameObject.GetComponent(type);
         }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            _gameObject.SendMessage(methodName, value);
-        }
     }
 
     public class Behaviour : Component

@@ -178,7 +178,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public float distance { get; set; }
-        public Collider collider { get; set; }
     }
 
     public static class Physics
@@ -201,7 +200,7 @@ namespace UnityEngine
                     && collider.sharedMesh.Raycast(ray, collider.transform, out distance, out point)
                     && distance <= maxDistance && (!hit || distance < hitInfo.distance))
                 {
-                    hitInfo = new RaycastHit { point = point, distance = distance, collider = collider };
+                    hitInfo = new RaycastHit { point = point, distance = distance };
                     hit = true;
                 }
             }
@@ -211,7 +210,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>

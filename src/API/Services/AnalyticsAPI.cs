@@ -69,11 +69,6 @@ namespace Tortavel.Kubiko.API.Services
 			Send("promo", "reference", reference);
 		}
 
-		public void LogPurchase(StoreItemType item, bool paid)
-		{
-			Send("purchase", "item", item, "paid", paid);
-		}
-
 		private void Send(string eventName, params object[] arguments)
 		{
 			if (!Uses(APIs.UnityAnalytics))

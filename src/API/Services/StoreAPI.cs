@@ -31,7 +31,6 @@ namespace Tortavel.Kubiko.API.Services
 		public bool Purchase(StoreItemType item)
 		{
 			bool paid = (Uses(APIs.UnityIAPs) || Uses(APIs.AppleStoreKit)) && Billing.Purchase(item.ToString());
-			APIManager.Instance.Analytics.LogPurchase(item, paid);
 			if (paid)
 			{
 				PlayerDataManager.Instance.Wallet.AddCoins(GameDataManager.Instance.GetCoinsForPurchase(item), true);
