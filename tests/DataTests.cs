@@ -63,6 +63,7 @@ namespace Game.Tests
                 Assert.True(Player.IsTutorialCompleted(TutorialManager.SharingTutorial));
                 Assert.False(Player.IsTutorialCompleted(TutorialManager.HintTutorial));
                 Assert.Equal(1, Player.Data.UnlockedAchievements.Count(id => id == 1));
+                Assert.Contains("_coinsBalance: 89", game.Show());
             }
         }
 
