@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 using UnityEngine;
 using Tortavel.ToolKit.UserInterface;
 using Tortavel.Kubiko.Data;
+using Tortavel.Kubiko.Data.GameData;
+using Tortavel.Kubiko.Data.GameData.Models;
 using Tortavel.Kubiko.Data.PlayerData;
 using Tortavel.Kubiko.Gameplay;
 using Tortavel.Kubiko.Gameplay.Data;
@@ -146,6 +149,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void G2_ADragAboutAnAxisTheLevelDoesNotAllowTurnsNothing()
+        {
+            using (TestGame game = Level(1, 0))
+            {
+                LevelData crate = GameDataManager.Instance.GetLevelWithIndexFromLevelPack(0, 1);
+                typeof(LevelData).GetField("_xRotationSteps", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(crate, 0);
+                typeof(LevelData).GetField("_zRotationSteps", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(crate, 0);
+                game.Run("drag 320 568 320 800", "wait 0.5", "drag 320 300 320 500", "wait 0.5");
+                Assert.Equal(0, Puzzle.PlayerRotatons);
+                game.Run(DragOnModel, "wait 0.5");
+                Assert.Equal(RotationAxis.Y, History.Last().Axis);
+            }
+        }
+
+        [Fact]
         public void G2_AtNoRotationsLeftThePuzzleTurnsBackToItsScramble()
         {
             using (TestGame game = Level(1, 0))
@@ -196,6 +214,12 @@ namespace Game.Tests
                 Assert.Contains("Header: Not enough coins", game.Show());
                 Assert.Equal(5, Player.Wallet.Coins);
                 Assert.Single(History);
+            }
+
+            using (TestGame game = Level(1, 0))
+            {
+                game.Run(DragOnModel, Hint, Confirm, "wait 1");
+                Assert.Equal(1, Puzzle.PlayerRotatons);
             }
         }
 

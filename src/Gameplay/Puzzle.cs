@@ -174,7 +174,7 @@ namespace Tortavel.Kubiko.Gameplay
                 {
                     _rotation.RegenerateMesh(_data);
                 }
-                RedrawMesh(_data, true, false);
+                RedrawMesh(_data, false, false);
 
                 if (_rotation.Complete)
                 {
@@ -249,7 +249,10 @@ namespace Tortavel.Kubiko.Gameplay
             }
 
             bool success = DisplayHint();
-            _hintsUsed.Add(1);
+            if (success)
+            {
+                _hintsUsed.Add(1);
+            }
             return success;
         }
 
@@ -263,7 +266,7 @@ namespace Tortavel.Kubiko.Gameplay
                     time = 0.2f;
                 }
                 Rotation rotation = _rotationsHistory[_rotationsHistory.Count - 1];
-                bool executed = UndoRotation(rotation, time, _rotationsHistory.Count > 1);
+                bool executed = UndoRotation(rotation, time, _rotationsHistory.Count - 1 > _hintsOffset);
 
                 if(executed)
                 {
@@ -297,7 +300,7 @@ namespace Tortavel.Kubiko.Gameplay
                     time = 0.2f;
                 }
                 Rotation rotation = _rotationsHistory[_rotationsHistory.Count - 1];
-                bool executed = UndoRotation(rotation, time, _rotationsHistory.Count > 1);
+                bool executed = UndoRotation(rotation, time, _rotationsHistory.Count - 1 > _randomRotations);
 
                 if(executed)
                 {
@@ -420,7 +423,7 @@ namespace Tortavel.Kubiko.Gameplay
                 return RotationAxis.Z;
             }
 			
-			if (axis == RotationAxis.Z && _info.RotationAllowed(RotationAxis.Y))
+			if (axis == RotationAxis.Z && _info.RotationAllowed(RotationAxis.X))
             {
                 return RotationAxis.X;
             }
