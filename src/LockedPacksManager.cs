@@ -167,7 +167,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		JsonData _jsonData = JsonMapper.ToObject(jsonText);
 		
 		//graphics
-		if ((_jsonData[jsonGraphics] != null) && (_jsonData[jsonGraphics].IsBoolean))
+		if (_jsonData.ContainsKey(jsonGraphics) && (_jsonData[jsonGraphics] != null) && (_jsonData[jsonGraphics].IsBoolean))
 		{
 			bool _highGraphicsQuality;
 			_highGraphicsQuality = bool.Parse(_jsonData[jsonGraphics].ToString());
@@ -176,7 +176,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		} 
 		
 		//coins reward for video
-		if ((_jsonData[jsonKeyCoinsReward] != null) && (_jsonData[jsonKeyCoinsReward].IsInt))
+		if (_jsonData.ContainsKey(jsonKeyCoinsReward) && (_jsonData[jsonKeyCoinsReward] != null) && (_jsonData[jsonKeyCoinsReward].IsInt))
 		{
 			int _reward;
 			_reward = int.Parse(_jsonData[jsonKeyCoinsReward].ToString());
@@ -187,7 +187,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		}
 		
 		//coins reward for rating
-		if ((_jsonData[jsonKeyRaitingReward] != null) && (_jsonData[jsonKeyRaitingReward].IsInt))
+		if (_jsonData.ContainsKey(jsonKeyRaitingReward) && (_jsonData[jsonKeyRaitingReward] != null) && (_jsonData[jsonKeyRaitingReward].IsInt))
 		{
 			int _reward;
 			_reward = int.Parse(_jsonData[jsonKeyRaitingReward].ToString());
@@ -201,7 +201,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		int _coins = 0;
 		
 		//small pack
-		if ((_jsonData[jsonKeyCoinsPackSmall] != null) && (_jsonData[jsonKeyCoinsPackSmall].IsInt))
+		if (_jsonData.ContainsKey(jsonKeyCoinsPackSmall) && (_jsonData[jsonKeyCoinsPackSmall] != null) && (_jsonData[jsonKeyCoinsPackSmall].IsInt))
 		{
 			_coins = int.Parse(_jsonData[jsonKeyCoinsPackSmall].ToString());
 			
@@ -209,7 +209,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		}
 		
 		//medium pack
-		if ((_jsonData[jsonKeyCoinsPackMedium] != null) && (_jsonData[jsonKeyCoinsPackMedium].IsInt))
+		if (_jsonData.ContainsKey(jsonKeyCoinsPackMedium) && (_jsonData[jsonKeyCoinsPackMedium] != null) && (_jsonData[jsonKeyCoinsPackMedium].IsInt))
 		{
 			_coins = int.Parse(_jsonData[jsonKeyCoinsPackMedium].ToString());
 			
@@ -217,14 +217,14 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		}
 		
 		//big pack
-		if ((_jsonData[jsonKeyCoinsPackBig] != null) && (_jsonData[jsonKeyCoinsPackBig].IsInt))
+		if (_jsonData.ContainsKey(jsonKeyCoinsPackBig) && (_jsonData[jsonKeyCoinsPackBig] != null) && (_jsonData[jsonKeyCoinsPackBig].IsInt))
 		{
 			_coins = int.Parse(_jsonData[jsonKeyCoinsPackBig].ToString());
 			
 			GlobalSettings.Instance.SetBigCoinsPack(_coins);
 		}
 		
-		if ((_jsonData[jsonKeySupersonicOfferwallChange] != null) && (_jsonData[jsonKeySupersonicOfferwallChange].IsDouble))
+		if (_jsonData.ContainsKey(jsonKeySupersonicOfferwallChange) && (_jsonData[jsonKeySupersonicOfferwallChange] != null) && (_jsonData[jsonKeySupersonicOfferwallChange].IsDouble))
 		{
 			float _chance;
 			_chance = float.Parse(_jsonData[jsonKeySupersonicOfferwallChange].ToString());
@@ -235,7 +235,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		} 
 		
 		//hint price
-		if ((_jsonData[jsonKeyHintPrice] != null) && (_jsonData[jsonKeyHintPrice].IsInt))
+		if (_jsonData.ContainsKey(jsonKeyHintPrice) && (_jsonData[jsonKeyHintPrice] != null) && (_jsonData[jsonKeyHintPrice].IsInt))
 		{
 			int _price;
 			_price = int.Parse(_jsonData[jsonKeyHintPrice].ToString());
@@ -247,7 +247,7 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 		
 		_lockedPacks.Clear ();
 		
-		if ((_jsonData[jsonKeyLockedPacks] != null) && (_jsonData[jsonKeyLockedPacks].IsArray))
+		if (_jsonData.ContainsKey(jsonKeyLockedPacks) && (_jsonData[jsonKeyLockedPacks] != null) && (_jsonData[jsonKeyLockedPacks].IsArray))
 		{
 			int _id = 0;
 			int _year;
@@ -259,37 +259,37 @@ public class LockedPacksManager : SimpleSingleton<LockedPacksManager>
 			for (int i = 0; i < _jsonData[jsonKeyLockedPacks].Count; i++) 
 			{
 
-				if (_jsonData[jsonKeyLockedPacks][i] [jsonKeyID].IsInt) {
+				if (_jsonData[jsonKeyLockedPacks][i].ContainsKey(jsonKeyID) && _jsonData[jsonKeyLockedPacks][i] [jsonKeyID].IsInt) {
 					_id = int.Parse (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyID].ToString ());
 				} else {
 					_id = 0;
 				}
 
-				if (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyYear].IsInt) {
+				if (_jsonData [jsonKeyLockedPacks] [i].ContainsKey(jsonKeyYear) && _jsonData [jsonKeyLockedPacks] [i] [jsonKeyYear].IsInt) {
 					_year = int.Parse (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyYear].ToString ());
 				} else {
 					_year = 2000;
 				}
 
-				if (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyMonth].IsInt) {
+				if (_jsonData [jsonKeyLockedPacks] [i].ContainsKey(jsonKeyMonth) && _jsonData [jsonKeyLockedPacks] [i] [jsonKeyMonth].IsInt) {
 					_month = int.Parse (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyMonth].ToString ());
 				} else {
 					_month = 1;
 				}
 				
-				if (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyDay].IsInt) {
+				if (_jsonData [jsonKeyLockedPacks] [i].ContainsKey(jsonKeyDay) && _jsonData [jsonKeyLockedPacks] [i] [jsonKeyDay].IsInt) {
 					_day = int.Parse (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyDay].ToString ());
 				} else {
 					_day = 1;
 				}
 
-				if (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyPrice].IsInt) {
+				if (_jsonData [jsonKeyLockedPacks] [i].ContainsKey(jsonKeyPrice) && _jsonData [jsonKeyLockedPacks] [i] [jsonKeyPrice].IsInt) {
 					_unlockPrice = int.Parse (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyPrice].ToString ());
 				} else {
 					_unlockPrice = 10;
 				}
 
-				if (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyLocked].IsBoolean) {
+				if (_jsonData [jsonKeyLockedPacks] [i].ContainsKey(jsonKeyLocked) && _jsonData [jsonKeyLockedPacks] [i] [jsonKeyLocked].IsBoolean) {
 					_lockedOnServer = bool.Parse (_jsonData [jsonKeyLockedPacks] [i] [jsonKeyLocked].ToString ());
 				} else {
 					_lockedOnServer = false;

@@ -42,6 +42,22 @@ namespace Game.Tests
                 Assert.DoesNotContain("[sign-in]", game.Output);
                 game.Run("wait 4.1");
                 Assert.Contains("[sign-in]", game.Output);
+
+                // Defaults that lack keys and a pack's price still apply what they hold.
+                string resources = Directory.CreateTempSubdirectory("voxel-puzzle-resources").FullName;
+                foreach (string file in Directory.GetFiles(EngineHost.ResourcesFolder, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(resources, Path.GetRelativePath(EngineHost.ResourcesFolder, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                File.WriteAllText(Path.Combine(resources, "defaultRemoteJSON.json"),
+                    "{ \"hint_price\": 15, \"locked_packs\": [ { \"id\": 2, \"year\": 2035, \"month\": 1, \"day\": 1, \"locked\": true } ] }");
+                EngineHost.ResourcesFolder = resources;
+                EngineHost.LoadScene("Home");
+                game.Run("wait 0.1");
+                Assert.Equal(15, GlobalSettings.Instance.HintPrice);
+                Assert.True(LockedPacksManager.Instance.IsLevelPackLocked(2));
             }
         }
 
