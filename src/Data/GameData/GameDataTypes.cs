@@ -11,6 +11,8 @@ namespace Tortavel.Kubiko.Data.GameData
         CompleteFirstLevel,
         CompleteLevelPack,
         CompleteTheGame,
-        CompleteLevelInTime
+        CompleteLevelInTime,
+        SolveEquation,
+        FindNumbersInTime
     }
 }

@@ -64,6 +64,12 @@ namespace Tortavel.Kubiko.Data.PlayerData
 					case AchievementUnlockCondition.CompleteLevelInTime:
 						CheckCompleteLevelInTime(achievement);
 						break;
+					case AchievementUnlockCondition.SolveEquation:
+						CheckSolveEquationAchievement(achievement);
+						break;
+					case AchievementUnlockCondition.FindNumbersInTime:
+						CheckFindNumbersInTime(achievement);
+						break;
 				}
 			}
 			CheckLevelPacksUnlock();
