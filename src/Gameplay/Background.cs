@@ -48,31 +48,31 @@ namespace Tortavel.Kubiko.Gameplay
             Ray vec3 = Camera.main.ViewportPointToRay(new Vector2(0, 1));
 
             RaycastHit hit;
-            if (!Physics.Raycast(vec, out hit, _collisionLayer.value))
+            if (!Physics.Raycast(vec, out hit, Mathf.Infinity, _collisionLayer.value))
             {
                 vec.direction *= -1;
-                Physics.Raycast(vec, out hit, _collisionLayer.value);
+                Physics.Raycast(vec, out hit, Mathf.Infinity, _collisionLayer.value);
             }
 
             RaycastHit hit1;
-            if (!Physics.Raycast(vec1, out hit1, _collisionLayer.value))
+            if (!Physics.Raycast(vec1, out hit1, Mathf.Infinity, _collisionLayer.value))
             {
                 vec1.direction *= -1;
-                Physics.Raycast(vec1, out hit1, _collisionLayer.value);
+                Physics.Raycast(vec1, out hit1, Mathf.Infinity, _collisionLayer.value);
             }
 
             RaycastHit hit2;
-            if (!Physics.Raycast(vec2, out hit2, _collisionLayer.value))
+            if (!Physics.Raycast(vec2, out hit2, Mathf.Infinity, _collisionLayer.value))
             {
                 vec2.direction *= -1;
-                Physics.Raycast(vec2, out hit2, _collisionLayer.value);
+                Physics.Raycast(vec2, out hit2, Mathf.Infinity, _collisionLayer.value);
             }
 
             RaycastHit hit3;
-            if (!Physics.Raycast(vec3, out hit3, _collisionLayer.value))
+            if (!Physics.Raycast(vec3, out hit3, Mathf.Infinity, _collisionLayer.value))
             {
                 vec3.direction *= -1;
-                Physics.Raycast(vec3, out hit3, _collisionLayer.value);
+                Physics.Raycast(vec3, out hit3, Mathf.Infinity, _collisionLayer.value);
             }
             
             Vector3[] vertices = _mesh.vertices;
@@ -105,16 +105,16 @@ namespace Tortavel.Kubiko.Gameplay
             }
 
             RaycastHit hit;
-            Physics.Raycast(vec, out hit, _collisionLayer.value);
+            Physics.Raycast(vec, out hit, Mathf.Infinity, _collisionLayer.value);
 
             RaycastHit hit1;
-            Physics.Raycast(vec1, out hit1, _collisionLayer.value);
+            Physics.Raycast(vec1, out hit1, Mathf.Infinity, _collisionLayer.value);
 
             RaycastHit hit2;
-            Physics.Raycast(vec2, out hit2, _collisionLayer.value);
+            Physics.Raycast(vec2, out hit2, Mathf.Infinity, _collisionLayer.value);
 
             RaycastHit hit3;
-            Physics.Raycast(vec3, out hit3, _collisionLayer.value);
+            Physics.Raycast(vec3, out hit3, Mathf.Infinity, _collisionLayer.value);
 
             float multiplier;
             if (_stretch)

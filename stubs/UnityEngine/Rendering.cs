@@ -184,11 +184,14 @@ namespace UnityEngine
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            return Raycast(ray, out hitInfo, float.PositiveInfinity);
+            return Raycast(ray, out hitInfo, float.PositiveInfinity, -1);
         }
 
-        /// <summary>The nearest hit among the triangles of every active, enabled mesh collider.</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        /// <summary>
+        /// The nearest hit among the triangles of every active, enabled mesh collider whose layer
+        /// is in the mask.
+        /// </summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
             bool hit = false;
@@ -196,7 +199,7 @@ namespace UnityEngine
             {
                 float distance;
                 Vector3 point;
-                if (collider.enabled && collider.sharedMesh != null
+                if (collider.enabled && collider.sharedMesh != null && ((1 << collider.gameObject.layer) & layerMask) != 0
                     && collider.sharedMesh.Raycast(ray, collider.transform, out distance, out point)
                     && distance <= maxDistance && (!hit || distance < hitInfo.distance))
                 {
