@@ -67,7 +67,7 @@ namespace Tortavel.Kubiko.Data
 			}else
 			{
 				int localDifficulty = difficulty - _startDifficulty;
-				float v = (float)localDifficulty/(float)(_difficultyRange-1);
+				float v = (float)localDifficulty/(float)Mathf.Max(_difficultyRange-1, 1);
 
 				if (v < 0f)
 				{
