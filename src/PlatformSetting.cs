@@ -28,9 +28,9 @@ public class PlatformSetting : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		CheckDestroy ();	
-
 		CreateEventListeners ();
+
+		CheckDestroy ();
 	}
 
 	private void OnDisable()
@@ -49,7 +49,7 @@ public class PlatformSetting : MonoBehaviour
 
 	private void CheckDestroy()
 	{
-		if (destroyOnAndroid)
+		if (destroyOnAndroid && Application.platform == RuntimePlatform.Android)
 		{
 			Destroy (gameObject);
 			return;

@@ -72,6 +72,12 @@ namespace UnityEngine
         public static string persistentDataPath { get; set; } = ".";
         public static int loadedLevel { get; internal set; }
 
+        /// <summary>The Google Play build runs on Android.</summary>
+        public static RuntimePlatform platform
+        {
+            get { return RuntimePlatform.Android; }
+        }
+
         public static void OpenURL(string url)
         {
             Console.WriteLine("[url] " + url);
@@ -201,6 +207,12 @@ namespace UnityEngine
         }
     }
 
+    public enum RuntimePlatform
+    {
+        Android,
+        IPhonePlayer
+    }
+
     public struct LayerMask
     {
         public int value;
@@ -220,7 +232,7 @@ namespace UnityEngine
     }
 
     /// <summary>No Android device is here: every call answers empty (0, null, an empty object).</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -244,6 +256,10 @@ namespace UnityEngine
         public T CallStatic<T>(string method, params object[] args)
         {
             return Empty<T>();
+        }
+
+        public void Dispose()
+        {
         }
 
         private static T Empty<T>()

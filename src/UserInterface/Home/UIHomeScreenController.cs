@@ -95,7 +95,7 @@ namespace Tortavel.Kubiko.UserInterface.Home {
 			}
 
 			// AppTurbo
-			bool unlockable = isAppTurboUnlockable();
+			bool unlockable = Application.platform == RuntimePlatform.Android && isAppTurboUnlockable();
 			Debug.Log("Unlock appturbo: " + unlockable);
 			if (unlockable && !PlayerDataManager.Instance.PromoVersion)
 			{
@@ -150,6 +150,8 @@ namespace Tortavel.Kubiko.UserInterface.Home {
 					}
 				} catch {
 					Debug.Log("Skipping package with index: " + i);
+				} finally {
+					packageInfo.Dispose();
 				}
 			}
 			
@@ -231,6 +233,9 @@ namespace Tortavel.Kubiko.UserInterface.Home {
 			base.RemoveEventListeners ();
 			PlayerDataManager.Instance.DataUpdated -= OnDataUpdated;
 			PlayerDataManager.Instance.Wallet.OnWalletBalanceUpdated -= OnWalletBalanceUpdated;
+			if (_batchPlugin != null) {
+				_batchPlugin.Unlock.RedeemAutomaticOffer -= OnRedeemAutomaticOffer;
+			}
 		}
 
 		void OnPuzzleSelectionClose () {

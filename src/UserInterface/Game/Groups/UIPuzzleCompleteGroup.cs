@@ -126,7 +126,7 @@ namespace Tortavel.Kubiko.UserInterface.Game.Groups
         {
             if (_shareButtonIcon != null)
             {
-                _shareButtonIcon.spriteName = _shareIconAndroid;
+                _shareButtonIcon.spriteName = (Application.platform == RuntimePlatform.IPhonePlayer) ? _shareIconIOS : _shareIconAndroid;
             }
 
             int tries = 0;
