@@ -54,12 +54,12 @@ namespace Tortavel.Kubiko.Gameplay
                     _autoMovement = 0;
                 }
 
-                if (y > maxSpeed)
+                if (y > maxSpeed * 2)
                 {
                     y = maxSpeed * 2;
                 }
 
-                if (y < -maxSpeed)
+                if (y < -maxSpeed * 2)
                 {
                     y = -maxSpeed * 2;
                 }

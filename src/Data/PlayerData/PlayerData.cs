@@ -167,12 +167,12 @@ namespace Tortavel.Kubiko.Data.PlayerData{
 		
 		void MergeTutorialState(PlayerData data)
 		{
-			_tutorialGeneralDisplayed = data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialGeneral);
-			_tutorialControls01Displayed = data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialControls01);
-			_tutorialControls02Displayed = data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialControls02);
-			_tutorialHintDisplayed = data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialHint);
-			_tutorialSharingDisplayed = data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialSharing);
-			_tutorialUndoDisplayed = data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialUndo);
+			_tutorialGeneralDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialGeneral);
+			_tutorialControls01Displayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialControls01);
+			_tutorialControls02Displayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialControls02);
+			_tutorialHintDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialHint);
+			_tutorialSharingDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialSharing);
+			_tutorialUndoDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialUndo);
 		}
 		
 		void MergeLevelsProgress(PlayerData data)

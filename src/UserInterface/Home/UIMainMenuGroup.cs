@@ -107,9 +107,9 @@ namespace Tortavel.Kubiko.UserInterface.Home
 			_googlePlusSprite.enabled = LoggedInToGoogle;
 			_googlePlusButtonCollider.enabled = LoggedInToGoogle;
 			
-			// This overrides the Google+ state set just above and shows the signed-in layout. The
-			// first Cycle poll then replaces it with the real sign-in state.
-			UpdateLoginButtons(true, true);
+			// This overrides the Google+ state set just above with the layout of the real sign-in
+			// state.
+			UpdateLoginButtons(LoggedInToGoogle, true);
 			
 			return base.Show();
 		}

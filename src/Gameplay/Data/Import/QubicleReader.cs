@@ -47,7 +47,7 @@ namespace Tortavel.Kubiko.Gameplay.Data.Import {
             if (numMatrices > 0) {
                 byte length = stream.ReadByte();
                 // name of the matrix, useless to us 
-                stream.ReadChars(length); // name of the matrix
+                stream.ReadBytes(length); // name of the matrix
 
                 /* uint32_t	sizeX;
                 uint32_t	sizeY;
