@@ -220,6 +220,8 @@ namespace Game.Tests
             {
                 game.Run(DragOnModel, Hint, Confirm, "wait 1");
                 Assert.Equal(1, Puzzle.PlayerRotatons);
+                game.Run(Hint, Confirm, "wait 4");
+                Assert.Single(History);
             }
         }
 

@@ -242,6 +242,7 @@ namespace Tortavel.Kubiko.Gameplay
                 return false;
             }
 
+            int hintsOffset = _hintsOffset;
             _hintsOffset--;
             if(_hintsOffset < 0)
             {
@@ -252,6 +253,10 @@ namespace Tortavel.Kubiko.Gameplay
             if (success)
             {
                 _hintsUsed.Add(1);
+            }
+            else
+            {
+                _hintsOffset = hintsOffset;
             }
             return success;
         }
