@@ -38,8 +38,7 @@ namespace Host
             icons.AddRange(GameDataManager.Instance.GetLevelPacks().Select(pack => pack.icon));
             foreach (string icon in icons)
             {
-                string name = icon;
-                EngineHost.RegisterPrefab("Prefabs/Icons/" + name, () => Make<UIVoxelIcon>(name, null).gameObject);
+                EngineHost.RegisterPrefab("Prefabs/Icons/" + icon, () => Make<UIVoxelIcon>(icon, null).gameObject);
             }
         }
 

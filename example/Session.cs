@@ -145,7 +145,7 @@ namespace Host
             List<KeyValuePair<string, List<string>>> sections = new List<KeyValuePair<string, List<string>>>();
             foreach (GameObject root in EngineHost.Roots())
             {
-                Print(root.transform, null, sections);
+                CollectSections(root.transform, null, sections);
             }
             foreach (KeyValuePair<string, List<string>> section in sections)
             {
@@ -165,7 +165,7 @@ namespace Host
         /// <summary>
         /// Each visible group and screen controller is a section; a label goes to its nearest one.
         /// </summary>
-        private static void Print(Transform node, List<string> section, List<KeyValuePair<string, List<string>>> sections)
+        private static void CollectSections(Transform node, List<string> section, List<KeyValuePair<string, List<string>>> sections)
         {
             GameObject gameObject = node.gameObject;
             if (!gameObject.activeSelf)
@@ -188,7 +188,7 @@ namespace Host
             }
             foreach (Transform child in node)
             {
-                Print(child, section, sections);
+                CollectSections(child, section, sections);
             }
         }
 

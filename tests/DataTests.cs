@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void D1_ProgressPlayedThroughTheScenesSurvivesAStop()
+        public void ProgressPlayedThroughTheScenesSurvivesAStop()
         {
             const string Selection = "click UIPuzzleSelectionGroup ";
             const string Hint = "click UIGameScreenController OnHintButtonClick";
@@ -68,7 +68,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void D2_ContentComesFromTheDatabaseInOrder()
+        public void ContentComesFromTheDatabaseInOrder()
         {
             using (new TestGame())
             {
@@ -92,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void D3_EachUnlockConditionUnlocksItsAchievement()
+        public void EachUnlockConditionUnlocksItsAchievement()
         {
             using (new TestGame())
             {

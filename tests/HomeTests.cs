@@ -23,7 +23,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H1_StartShowsTheMainMenuWithVersionAndCoinsAndAppliesRemoteDefaults()
+        public void StartShowsTheMainMenuWithVersionAndCoinsAndAppliesRemoteDefaults()
         {
             using (TestGame game = new TestGame())
             {
@@ -62,7 +62,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H2_PagesShowEachPackWithItsProgressAndChangeByButtonsDotsAndSwipes()
+        public void PagesShowEachPackWithItsProgressAndChangeByButtonsDotsAndSwipes()
         {
             using (TestGame game = new TestGame())
             {
@@ -90,7 +90,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H3_APackOpensWithItsFirstLevelAndSolvedLevelsWithStars()
+        public void APackOpensWithItsFirstLevelAndSolvedLevelsWithStars()
         {
             using (TestGame game = new TestGame())
             {
@@ -130,7 +130,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H4_ALevelOpensThroughTheTutorialTheFirstTimeThenStraightAway()
+        public void ALevelOpensThroughTheTutorialTheFirstTimeThenStraightAway()
         {
             using (TestGame game = new TestGame())
             {
@@ -153,7 +153,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H5_ALockedPackIsBoughtOnlyWithEnoughCoins()
+        public void ALockedPackIsBoughtOnlyWithEnoughCoins()
         {
             string folder;
             using (TestGame game = new TestGame())
@@ -187,7 +187,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H6_TutorialMoreLevelsAndMoreGamesPages()
+        public void TutorialMoreLevelsAndMoreGamesPages()
         {
             using (TestGame game = new TestGame())
             {
@@ -205,7 +205,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H7_SettingsToggleSoundMusicGraphicsAndResetProgress()
+        public void SettingsToggleSoundMusicGraphicsAndResetProgress()
         {
             using (TestGame game = new TestGame())
             {
@@ -233,7 +233,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H8_ChoosingGermanReloadsHomeInGerman()
+        public void ChoosingGermanReloadsHomeInGerman()
         {
             using (TestGame game = new TestGame())
             {
@@ -250,7 +250,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H9_CreditsShowTheVersionAndOpenContactLinksAndTheAdTestSuite()
+        public void CreditsShowTheVersionAndOpenContactLinksAndTheAdTestSuite()
         {
             using (TestGame game = new TestGame())
             {
@@ -276,7 +276,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H11_TheBackKeyClosesEachLayerAndQuitsOnTheMainMenu()
+        public void TheBackKeyClosesEachLayerAndQuitsOnTheMainMenu()
         {
             using (TestGame game = new TestGame())
             {

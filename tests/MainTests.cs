@@ -75,7 +75,7 @@ namespace Game.Tests
         [InlineData(0, 64)]
         [InlineData(1, 64)]
         [InlineData(2, 125)]
-        public void G1_ALevelLoadsItsModelScrambledWithTheCounter(int levelIndex, int voxels)
+        public void ALevelLoadsItsModelScrambledWithTheCounter(int levelIndex, int voxels)
         {
             using (TestGame game = Level(1, levelIndex))
             {
@@ -91,7 +91,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G1_TheCrateIsScrambledByItsRotationsStringOrAtRandom()
+        public void TheCrateIsScrambledByItsRotationsStringOrAtRandom()
         {
             HashSet<string> firstSteps = new HashSet<string>();
             for (int seed = 1; seed <= 8; seed++)
@@ -107,7 +107,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G2_DragsAndTwoFingerSwipesTurnTheModelOverFrames()
+        public void DragsAndTwoFingerSwipesTurnTheModelOverFrames()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G2_ADragFromAGridLineTurnsTheSliceOfTheFrontVoxelUnderIt()
+        public void ADragFromAGridLineTurnsTheSliceOfTheFrontVoxelUnderIt()
         {
             const string Undo = "click UIGameScreenController OnUndoButtonClick";
             using (TestGame game = Level(1, 0, 3))
@@ -149,7 +149,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G2_ADragAboutAnAxisTheLevelDoesNotAllowTurnsNothing()
+        public void ADragAboutAnAxisTheLevelDoesNotAllowTurnsNothing()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -164,7 +164,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G2_AtNoRotationsLeftThePuzzleTurnsBackToItsScramble()
+        public void AtNoRotationsLeftThePuzzleTurnsBackToItsScramble()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -180,7 +180,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G3_UndoTurnsBackTheLastTurn()
+        public void UndoTurnsBackTheLastTurn()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -198,7 +198,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G4_AHintIsPaidAndTurnsBackPastThePlayersTurnsAndOneScrambleStep()
+        public void AHintIsPaidAndTurnsBackPastThePlayersTurnsAndOneScrambleStep()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -226,7 +226,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G5_SolvingShowsTheResultsPaysSavesAndUnlocksTheNextLevel()
+        public void SolvingShowsTheResultsPaysSavesAndUnlocksTheNextLevel()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -255,7 +255,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G5_AfterThePacksLastLevelNextLeadsBackToThePack()
+        public void AfterThePacksLastLevelNextLeadsBackToThePack()
         {
             using (TestGame game = Level(1, 2))
             {
@@ -277,7 +277,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G6_PauseStopsTheClockAndLeadsToMenuOrRestart()
+        public void PauseStopsTheClockAndLeadsToMenuOrRestart()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -305,7 +305,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G7_TipsShowOnceEachWhenTheirTimeAndTurnsCome()
+        public void TipsShowOnceEachWhenTheirTimeAndTurnsCome()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -329,7 +329,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G8_ShareSharesTheScreenshotWithTheMessage()
+        public void ShareSharesTheScreenshotWithTheMessage()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -342,7 +342,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void G9_TheBackKeyPausesThenAsksToLeave()
+        public void TheBackKeyPausesThenAsksToLeave()
         {
             using (TestGame game = Level(1, 0))
             {
@@ -359,7 +359,7 @@ namespace Game.Tests
         {
             using (new TestGame())
             {
-                VoxelsData data = new VoxelsData("Levels/tower", Tortavel.Kubiko.Data.GameData.Models.LevelData.Format.Qubicle);
+                VoxelsData data = new VoxelsData("Levels/tower", LevelData.Format.Qubicle);
                 List<AssembleDirection> sides = new List<AssembleDirection>();
                 for (int i = 0; i < 4; i++)
                 {

@@ -62,7 +62,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H10_TheCoinsShopSellsPacksOnlyWhenTheStoreIsPaid()
+        public void TheCoinsShopSellsPacksOnlyWhenTheStoreIsPaid()
         {
             using (TestGame game = new TestGame())
             {
@@ -85,7 +85,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void H10_SignInListsAndSyncGoToTheServicesAndTheMenuFollowsTheSignIn()
+        public void SignInListsAndSyncGoToTheServicesAndTheMenuFollowsTheSignIn()
         {
             using (TestGame game = new TestGame())
             {
