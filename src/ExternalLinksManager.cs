@@ -12,6 +12,6 @@ public class ExternalLinksManager
 			Application.OpenURL(url);
 		}
 
-		SimpleSingleton<APIManager>.Instance.Analytics.LogExternalLink(url, inBrowser);
+		APIManager.Instance.Analytics.LogExternalLink(url, inBrowser);
 	}
 }

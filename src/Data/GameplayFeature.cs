@@ -24,10 +24,10 @@ namespace Tortavel.Kubiko.Data
 			_endValue = endValue;
 		}
 
-		public GameplayFeature(int offset)
+		public GameplayFeature(int startDifficulty)
 		{
 			_useValues = true;
-			_startDifficulty = offset;
+			_startDifficulty = startDifficulty;
 			_values = new int[0];
 		}
 

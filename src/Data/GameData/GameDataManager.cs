@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Tortavel.Kubiko.Data.GameData.Models;
 using Tortavel.Kubiko.API;
+using Tortavel.ToolKit;
 
 namespace Tortavel.Kubiko.Data.GameData
 {
@@ -41,16 +42,13 @@ namespace Tortavel.Kubiko.Data.GameData
 		
 		private void Initialize()
 		{
-			var gameDataReader = new GameDataReader();
-			_data = gameDataReader.Load();
-			gameDataReader = null;
+			_data = new GameDataReader().Load();
 
 			// On failure _data stays null and the instance is still cached, so later lookups
 			// through _data throw and loading is not retried.
 			if (_data == null)
 			{
-				Tortavel.ToolKit.ZedLogger.LogError("Can't load game data", Tortavel.ToolKit.LoggerContext.General);
-				return;
+				ZedLogger.LogError("Can't load game data", LoggerContext.General);
 			}
 		}
 
@@ -84,7 +82,7 @@ namespace Tortavel.Kubiko.Data.GameData
 			return null;
 		}
 		
-		public int GetFirstLevelPack()
+		public int GetFirstLevelPackID()
 		{
 			List<LevelPackData> levelpacks = GetLevelPacks();
 			if (levelpacks.Count > 0)

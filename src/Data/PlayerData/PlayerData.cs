@@ -7,6 +7,7 @@ using Tortavel.Kubiko.API;
 
 using Tortavel.ToolKit;
 using Tortavel.Kubiko.Settings;
+using PriroDex.Kubiko;
 
 namespace Tortavel.Kubiko.Data.PlayerData{
 	#region PlayerData
@@ -167,12 +168,12 @@ namespace Tortavel.Kubiko.Data.PlayerData{
 		
 		void MergeTutorialState(PlayerData data)
 		{
-			_tutorialGeneralDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialGeneral);
-			_tutorialControls01Displayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialControls01);
-			_tutorialControls02Displayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialControls02);
-			_tutorialHintDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialHint);
-			_tutorialSharingDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialSharing);
-			_tutorialUndoDisplayed |= data.IsTutorialCompleted ((int)PriroDex.Kubiko.TutorialType.TutorialUndo);
+			_tutorialGeneralDisplayed |= data.IsTutorialCompleted ((int)TutorialType.TutorialGeneral);
+			_tutorialControls01Displayed |= data.IsTutorialCompleted ((int)TutorialType.TutorialControls01);
+			_tutorialControls02Displayed |= data.IsTutorialCompleted ((int)TutorialType.TutorialControls02);
+			_tutorialHintDisplayed |= data.IsTutorialCompleted ((int)TutorialType.TutorialHint);
+			_tutorialSharingDisplayed |= data.IsTutorialCompleted ((int)TutorialType.TutorialSharing);
+			_tutorialUndoDisplayed |= data.IsTutorialCompleted ((int)TutorialType.TutorialUndo);
 		}
 		
 		void MergeLevelsProgress(PlayerData data)
@@ -186,7 +187,7 @@ namespace Tortavel.Kubiko.Data.PlayerData{
 		
 		void MergeWallet(PlayerData data)
 		{
-			this.wallet.Merge (data.wallet);
+			wallet.Merge (data.wallet);
 		}
 		
 		void MergeAchivements(PlayerData data)
@@ -338,24 +339,24 @@ namespace Tortavel.Kubiko.Data.PlayerData{
 
 		public void MarkTutorialAsCompleted(int tutorialType)
 		{
-			switch((PriroDex.Kubiko.TutorialType)tutorialType)
+			switch((TutorialType)tutorialType)
 			{
-			case PriroDex.Kubiko.TutorialType.TutorialGeneral:
+			case TutorialType.TutorialGeneral:
 				_tutorialGeneralDisplayed = true;
 				break;
-			case PriroDex.Kubiko.TutorialType.TutorialControls01:
+			case TutorialType.TutorialControls01:
 				_tutorialControls01Displayed = true;
 				break;
-			case PriroDex.Kubiko.TutorialType.TutorialControls02:
+			case TutorialType.TutorialControls02:
 				_tutorialControls02Displayed = true;
 				break;
-			case PriroDex.Kubiko.TutorialType.TutorialSharing:
+			case TutorialType.TutorialSharing:
 				_tutorialSharingDisplayed = true;
 				break;
-			case PriroDex.Kubiko.TutorialType.TutorialUndo:
+			case TutorialType.TutorialUndo:
 				_tutorialUndoDisplayed = true;
 				break;
-			case PriroDex.Kubiko.TutorialType.TutorialHint:
+			case TutorialType.TutorialHint:
 				_tutorialHintDisplayed = true;
 				break;
 			}
@@ -438,19 +439,19 @@ namespace Tortavel.Kubiko.Data.PlayerData{
 		/// <param name="tutorial">Tutorial type.</param>
 		public bool IsTutorialCompleted(int tutorial)
 		{
-			switch((PriroDex.Kubiko.TutorialType)tutorial)
+			switch((TutorialType)tutorial)
 			{
-			case PriroDex.Kubiko.TutorialType.TutorialGeneral:
+			case TutorialType.TutorialGeneral:
 				return _tutorialGeneralDisplayed;
-			case PriroDex.Kubiko.TutorialType.TutorialControls01:
+			case TutorialType.TutorialControls01:
 				return _tutorialControls01Displayed;
-			case PriroDex.Kubiko.TutorialType.TutorialControls02:
+			case TutorialType.TutorialControls02:
 				return _tutorialControls02Displayed;
-			case PriroDex.Kubiko.TutorialType.TutorialSharing:
+			case TutorialType.TutorialSharing:
 				return _tutorialSharingDisplayed;
-			case PriroDex.Kubiko.TutorialType.TutorialUndo:
+			case TutorialType.TutorialUndo:
 				return _tutorialUndoDisplayed;
-			case PriroDex.Kubiko.TutorialType.TutorialHint:
+			case TutorialType.TutorialHint:
 				return _tutorialHintDisplayed;
 			default:
 				return false;

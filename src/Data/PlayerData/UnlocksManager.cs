@@ -74,7 +74,7 @@ namespace Tortavel.Kubiko.Data.PlayerData
 			}
 			CheckLevelPacksUnlock();
 
-			ToolKit.ZedLogger.Log("Achievement check finished in: "+(Time.realtimeSinceStartup - startTime), LoggerContext.General);
+			ZedLogger.Log("Achievement check finished in: "+(Time.realtimeSinceStartup - startTime), LoggerContext.General);
 		}
 
 		public void CheckLevelPacksUnlock()

@@ -151,7 +151,7 @@ namespace Tortavel.Kubiko.Helpers.ScenesManager
             if (_levelpackData == null)
             {
                 // With no pack chosen yet, this defaults to the first level pack.
-                FillLevelpackData(GameDataManager.Instance.GetFirstLevelPack());
+                FillLevelpackData(GameDataManager.Instance.GetFirstLevelPackID());
             }
             return _levelpackData;
         }

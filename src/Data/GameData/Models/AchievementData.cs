@@ -71,7 +71,7 @@ namespace Tortavel.Kubiko.Data.GameData.Models
         {
             get
             {
-                return SimpleSingleton<LocalisationManager>.Instance.Get(_title, LocalisationPages.Achievements);
+                return LocalisationManager.Instance.Get(_title, LocalisationPages.Achievements);
             }
         }
 
@@ -79,7 +79,7 @@ namespace Tortavel.Kubiko.Data.GameData.Models
         {
             get
             {
-                return SimpleSingleton<LocalisationManager>.Instance.Get(_description, LocalisationPages.Achievements);
+                return LocalisationManager.Instance.Get(_description, LocalisationPages.Achievements);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Tortavel.Kubiko.Data.GameData.Models
         {
             get
             {
-                return SimpleSingleton<LocalisationManager>.Instance.Get(_descriptionUnlocked, LocalisationPages.Achievements);
+                return LocalisationManager.Instance.Get(_descriptionUnlocked, LocalisationPages.Achievements);
             }
         }
 

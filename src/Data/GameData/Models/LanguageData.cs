@@ -3,8 +3,6 @@ namespace Tortavel.Kubiko.Data.GameData.Models
     public class LanguageData : OrderedModelData
     {
 
-        private int _id;
-        private bool _enabled;
         private string _name;
         private string _code;
 

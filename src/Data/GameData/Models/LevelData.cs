@@ -7,8 +7,6 @@ namespace Tortavel.Kubiko.Data.GameData.Models
 {
 	public class LevelData : OrderedModelData
 	{
-		private int _id;
-		private bool _enabled;
 		private string _name;
 		private string _filename;
 
@@ -67,7 +65,6 @@ namespace Tortavel.Kubiko.Data.GameData.Models
 			_filename = file;
 			_name = name;
 			_wikipedia = wikipedia;
-			_filename = file;
 			_xGroups = ParseGroups(xGroups);
 			_yGroups = ParseGroups(yGroups);
 			_zGroups = ParseGroups(zGroups);
@@ -102,31 +99,31 @@ namespace Tortavel.Kubiko.Data.GameData.Models
 
 		private bool CheckRotations(string[] rotations)
 		{
-			foreach (string r in rotations)
+			foreach (string sequence in rotations)
 			{
-				string[] rotation = r.Split('|');
+				string[] steps = sequence.Split('|');
 
-				if (rotation == null || rotation.Length < 1)
+				if (steps == null || steps.Length < 1)
 				{
 					return false;
 				}
-				foreach (string rot in rotation)
+				foreach (string step in steps)
 				{
-					int x;
-					string[] data = rot.Split(',');
-					if (data != null && data.Length > 3)
+					int number;
+					string[] stepInfo = step.Split(',');
+					if (stepInfo != null && stepInfo.Length > 3)
 					{
-						if (data[0].Equals("X") || data[0].Equals("Y") || data[0].Equals("Z"))
+						if (stepInfo[0].Equals("X") || stepInfo[0].Equals("Y") || stepInfo[0].Equals("Z"))
 						{
-							if (!int.TryParse(data[1], out x))
+							if (!int.TryParse(stepInfo[1], out number))
 							{
 								return false;
 							}
-							if (!int.TryParse(data[2], out x))
+							if (!int.TryParse(stepInfo[2], out number))
 							{
 								return false;
 							}
-							if (!int.TryParse(data[3], out x))
+							if (!int.TryParse(stepInfo[3], out number))
 							{
 								return false;
 							}
@@ -150,21 +147,21 @@ namespace Tortavel.Kubiko.Data.GameData.Models
 				return null;
 			}
 
-			int[][] ints = new int[groups.Length][];
-			int x = 0;
-			int g = 0;
+			int[][] sliceGroups = new int[groups.Length][];
+			int nextSlice = 0;
+			int groupIndex = 0;
 			foreach (string s in groups)
 			{
-				int num = int.Parse(s);
-				ints[g] = new int[num];
-				for (int i=0; i<num; i++)
+				int groupSize = int.Parse(s);
+				sliceGroups[groupIndex] = new int[groupSize];
+				for (int i=0; i<groupSize; i++)
 				{
-					ints[g][i] = x++;
+					sliceGroups[groupIndex][i] = nextSlice++;
 				}
-				g++;
+				groupIndex++;
 			}
 
-			return ints;
+			return sliceGroups;
 		}
 
 		public string name{ get{ return LocalisationManager.Instance.Get(_name, LocalisationPages.Levels); } }

@@ -106,7 +106,7 @@ namespace Tortavel.Kubiko.Data.GameData.Models
 
 		public bool ContainsLevel(int levelID)
 		{
-			return GetLevelWithID(levelID) == null ? false : true;
+			return GetLevelWithID(levelID) != null;
 		}
 
 		public string name{ get{ return LocalisationManager.Instance.Get(_name, LocalisationPages.Levels); } }

@@ -14,9 +14,7 @@ namespace Tortavel.Kubiko.Data.PlayerData.Adapters
 		{
 			string filepath = Path.Combine(Application.persistentDataPath, GlobalSettings.Instance.SaveGameFilename);
 			ZedLogger.Log("Loading player data from: " + filepath, LoggerContext.General);
-			PlayerData data = null;
-			data = Serialization.UnitySerializer.DeserializeFromFile<PlayerData>(filepath, true);
-			return data;
+			return Serialization.UnitySerializer.DeserializeFromFile<PlayerData>(filepath, true);
 		}
 
 		public bool SavePlayerData(PlayerData data)
