@@ -42,79 +42,79 @@ namespace Tortavel.Kubiko.Gameplay
 
         private void UpdateBackground()
         {
-            Ray vec = Camera.main.ViewportPointToRay(new Vector2(0, 0));
-            Ray vec1 = Camera.main.ViewportPointToRay(new Vector2(1, 0));
-            Ray vec2 = Camera.main.ViewportPointToRay(new Vector2(1, 1));
-            Ray vec3 = Camera.main.ViewportPointToRay(new Vector2(0, 1));
+            Ray bottomLeftRay = Camera.main.ViewportPointToRay(new Vector2(0, 0));
+            Ray bottomRightRay = Camera.main.ViewportPointToRay(new Vector2(1, 0));
+            Ray topRightRay = Camera.main.ViewportPointToRay(new Vector2(1, 1));
+            Ray topLeftRay = Camera.main.ViewportPointToRay(new Vector2(0, 1));
 
-            RaycastHit hit;
-            if (!Physics.Raycast(vec, out hit, Mathf.Infinity, _collisionLayer.value))
+            RaycastHit bottomLeftHit;
+            if (!Physics.Raycast(bottomLeftRay, out bottomLeftHit, Mathf.Infinity, _collisionLayer.value))
             {
-                vec.direction *= -1;
-                Physics.Raycast(vec, out hit, Mathf.Infinity, _collisionLayer.value);
+                bottomLeftRay.direction *= -1;
+                Physics.Raycast(bottomLeftRay, out bottomLeftHit, Mathf.Infinity, _collisionLayer.value);
             }
 
-            RaycastHit hit1;
-            if (!Physics.Raycast(vec1, out hit1, Mathf.Infinity, _collisionLayer.value))
+            RaycastHit bottomRightHit;
+            if (!Physics.Raycast(bottomRightRay, out bottomRightHit, Mathf.Infinity, _collisionLayer.value))
             {
-                vec1.direction *= -1;
-                Physics.Raycast(vec1, out hit1, Mathf.Infinity, _collisionLayer.value);
+                bottomRightRay.direction *= -1;
+                Physics.Raycast(bottomRightRay, out bottomRightHit, Mathf.Infinity, _collisionLayer.value);
             }
 
-            RaycastHit hit2;
-            if (!Physics.Raycast(vec2, out hit2, Mathf.Infinity, _collisionLayer.value))
+            RaycastHit topRightHit;
+            if (!Physics.Raycast(topRightRay, out topRightHit, Mathf.Infinity, _collisionLayer.value))
             {
-                vec2.direction *= -1;
-                Physics.Raycast(vec2, out hit2, Mathf.Infinity, _collisionLayer.value);
+                topRightRay.direction *= -1;
+                Physics.Raycast(topRightRay, out topRightHit, Mathf.Infinity, _collisionLayer.value);
             }
 
-            RaycastHit hit3;
-            if (!Physics.Raycast(vec3, out hit3, Mathf.Infinity, _collisionLayer.value))
+            RaycastHit topLeftHit;
+            if (!Physics.Raycast(topLeftRay, out topLeftHit, Mathf.Infinity, _collisionLayer.value))
             {
-                vec3.direction *= -1;
-                Physics.Raycast(vec3, out hit3, Mathf.Infinity, _collisionLayer.value);
+                topLeftRay.direction *= -1;
+                Physics.Raycast(topLeftRay, out topLeftHit, Mathf.Infinity, _collisionLayer.value);
             }
             
             Vector3[] vertices = _mesh.vertices;
-            vertices[0] = hit.point;
-            vertices[1] = hit1.point;
-            vertices[2] = hit2.point;
-            vertices[3] = hit3.point;
+            vertices[0] = bottomLeftHit.point;
+            vertices[1] = bottomRightHit.point;
+            vertices[2] = topRightHit.point;
+            vertices[3] = topLeftHit.point;
             _mesh.vertices = vertices;
         }
 
         private void CreateBackground()
         {
-            Ray vec;
-            Ray vec1;
-            Ray vec2;
-            Ray vec3;
+            Ray bottomLeftRay;
+            Ray bottomRightRay;
+            Ray topRightRay;
+            Ray topLeftRay;
             if (_doubleSize)
             {
-                vec = Camera.main.ViewportPointToRay(new Vector2(-1, 0));
-                vec1 = Camera.main.ViewportPointToRay(new Vector2(2, 0));
-                vec2 = Camera.main.ViewportPointToRay(new Vector2(2, 1));
-                vec3 = Camera.main.ViewportPointToRay(new Vector2(-1, 1));
+                bottomLeftRay = Camera.main.ViewportPointToRay(new Vector2(-1, 0));
+                bottomRightRay = Camera.main.ViewportPointToRay(new Vector2(2, 0));
+                topRightRay = Camera.main.ViewportPointToRay(new Vector2(2, 1));
+                topLeftRay = Camera.main.ViewportPointToRay(new Vector2(-1, 1));
             }
             else
             {
-                vec = Camera.main.ViewportPointToRay(new Vector2(0, 0));
-                vec1 = Camera.main.ViewportPointToRay(new Vector2(1, 0));
-                vec2 = Camera.main.ViewportPointToRay(new Vector2(1, 1));
-                vec3 = Camera.main.ViewportPointToRay(new Vector2(0, 1));
+                bottomLeftRay = Camera.main.ViewportPointToRay(new Vector2(0, 0));
+                bottomRightRay = Camera.main.ViewportPointToRay(new Vector2(1, 0));
+                topRightRay = Camera.main.ViewportPointToRay(new Vector2(1, 1));
+                topLeftRay = Camera.main.ViewportPointToRay(new Vector2(0, 1));
             }
 
-            RaycastHit hit;
-            Physics.Raycast(vec, out hit, Mathf.Infinity, _collisionLayer.value);
+            RaycastHit bottomLeftHit;
+            Physics.Raycast(bottomLeftRay, out bottomLeftHit, Mathf.Infinity, _collisionLayer.value);
 
-            RaycastHit hit1;
-            Physics.Raycast(vec1, out hit1, Mathf.Infinity, _collisionLayer.value);
+            RaycastHit bottomRightHit;
+            Physics.Raycast(bottomRightRay, out bottomRightHit, Mathf.Infinity, _collisionLayer.value);
 
-            RaycastHit hit2;
-            Physics.Raycast(vec2, out hit2, Mathf.Infinity, _collisionLayer.value);
+            RaycastHit topRightHit;
+            Physics.Raycast(topRightRay, out topRightHit, Mathf.Infinity, _collisionLayer.value);
 
-            RaycastHit hit3;
-            Physics.Raycast(vec3, out hit3, Mathf.Infinity, _collisionLayer.value);
+            RaycastHit topLeftHit;
+            Physics.Raycast(topLeftRay, out topLeftHit, Mathf.Infinity, _collisionLayer.value);
 
             float multiplier;
             if (_stretch)
@@ -123,9 +123,9 @@ namespace Tortavel.Kubiko.Gameplay
             }
             else
             {
-                multiplier = (float)Screen.width / (float)Screen.height;
+                multiplier = (float)Screen.width / Screen.height;
             }
-            Vector3[] vertices = new Vector3[] { hit.point, hit1.point, hit2.point, hit3.point };
+            Vector3[] vertices = new Vector3[] { bottomLeftHit.point, bottomRightHit.point, topRightHit.point, topLeftHit.point };
             Vector2[] uv = new Vector2[] { new Vector2(0.5f - multiplier * 0.5f, 0),
                                            new Vector2(0.5f + multiplier * 0.5f, 0),
                                            new Vector2(0.5f + multiplier * 0.5f, 1),

@@ -135,19 +135,19 @@ namespace Tortavel.Kubiko.Gameplay
         {
             backgroundDistance *= -1;
             Vector3 angles = transform.eulerAngles;
-            float tmp = angles.x;
-            float value = 0;
+            float originalAngleX = angles.x;
+            float angleX = 0;
             for (int i = 0; i < 10; i++)
             {
                 angles = transform.eulerAngles;
-                angles.x = value;
+                angles.x = angleX;
                 transform.eulerAngles = angles;
                 if (Camera.main.ViewportToWorldPoint(new Vector2(0, 0)).y > backgroundDistance)
                 {
-                    _rotationXMin = value;
+                    _rotationXMin = angleX;
                     break;
                 }
-                value += 2;
+                angleX += 2;
             }
 
             if (_rotationXMin < 18)
@@ -155,7 +155,7 @@ namespace Tortavel.Kubiko.Gameplay
                 _rotationXMin = 18;
             }
 
-            angles.x = tmp;
+            angles.x = originalAngleX;
             transform.eulerAngles = angles;
         }
 
@@ -167,24 +167,24 @@ namespace Tortavel.Kubiko.Gameplay
         public void SetFocusPoint(Vector3 position, float offsetHeight, float offsetDistance, float aperture)
         {
             _focusPoint.position = position + Vector3.up * offsetHeight;
-            Vector3 direction = (_camera.transform.position - _focusPoint.position).normalized;
-            _focusPoint.position += direction * offsetDistance;
+            Vector3 toCamera = (_camera.transform.position - _focusPoint.position).normalized;
+            _focusPoint.position += toCamera * offsetDistance;
 
-            float multiplier = (float)Screen.height / 1136f;
-            float value = 0.5f * multiplier;
+            float multiplier = Screen.height / 1136f;
+            float apertureScale = 0.5f * multiplier;
             switch (ResolutionSwitch.Resolution)
             {
                 case ResolutionType.SD:
-                    value *= 2;
+                    apertureScale *= 2;
                     break;
                 case ResolutionType.HD:
-                    value *= 1;
+                    apertureScale *= 1;
                     break;
                 case ResolutionType.SHD:
-                    value *= 0.65f;
+                    apertureScale *= 0.65f;
                     break;
             }
-            _dof.aperture = aperture * value;
+            _dof.aperture = aperture * apertureScale;
         }
 
         public float ScreenWidthInWorldUnits

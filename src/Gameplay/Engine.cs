@@ -77,17 +77,17 @@ namespace Tortavel.Kubiko.Gameplay
 
             if (TutorialManager.Instance.DisplayHintSuggestion(_puzzle.Time, _puzzle.PlayerRotatons))
             {
-                _ui.ShowControlsTutorial(2);
+                _ui.ShowControlsTutorial(TutorialManager.HintTutorial);
             }
 
             if (TutorialManager.Instance.DisplayUndoSuggestion(_puzzle.Time, _puzzle.PlayerRotatons))
             {
-                _ui.ShowControlsTutorial(4);
+                _ui.ShowControlsTutorial(TutorialManager.UndoTutorial);
             }
 
             if (TutorialManager.Instance.DisplayControlsTutorial(_puzzle.Time, _puzzle.PlayerRotatons))
             {
-                _ui.ShowControlsTutorial(5);
+                _ui.ShowControlsTutorial(TutorialManager.ControlsTutorial02);
             }
 
         }
@@ -273,8 +273,7 @@ namespace Tortavel.Kubiko.Gameplay
         private bool IsLevelPackCompleted()
         {
             var levelsIDs = GameDataManager.Instance.GetIDsOfAllLevelsInLevelPackWithID(_levelpackID);
-            bool completed = PlayerDataManager.Instance.AreLevelsWithIDsCompletedInGameModeWithID(levelsIDs, PlayerDataManager.Instance.GetCurrentGameModeID());
-            return completed;
+            return PlayerDataManager.Instance.AreLevelsWithIDsCompletedInGameModeWithID(levelsIDs, PlayerDataManager.Instance.GetCurrentGameModeID());
         }
 
         private bool IsCurrentLevelLastInLevelPack()

@@ -436,17 +436,17 @@ namespace Tortavel.Kubiko.Gameplay
             return RotationAxis.None;
         }
 
-        protected void InitialRotation(string steps)
+        protected void InitialRotation(string stepsString)
         {
-            string[] stepsArr = steps.Split(stepSeparator);
+            string[] stepsArr = stepsString.Split(stepSeparator);
             _randomRotations = stepsArr.Length;
             _hintsOffset = stepsArr.Length;
 
             PuzzleRotation rotation;
             RotationAxis axis;
-            int reverseDirection = 0;
+            int direction = 0;
             int group = 0;
-            int dir = 0;
+            int steps = 0;
             for(int i=0; i<stepsArr.Length; i++)
             {
                 string step = stepsArr[i];
@@ -462,13 +462,13 @@ namespace Tortavel.Kubiko.Gameplay
                     }
 
                     int.TryParse(stepInfo[1],              out group);
-                    int.TryParse(stepInfo[2],              out reverseDirection);
-                    int.TryParse(stepInfo[3],              out dir);
+                    int.TryParse(stepInfo[2],              out direction);
+                    int.TryParse(stepInfo[3],              out steps);
 
                     int[][] groups = _info.Groups(axis);
 
-                    rotation = new PuzzleRotation(axis, reverseDirection, dir, group, groups, _data, false, 1, false, false, (i == stepsArr.Length - 1));
-                    AddRotationToHistory(new Rotation(axis, reverseDirection, dir, group));
+                    rotation = new PuzzleRotation(axis, direction, steps, group, groups, _data, false, 1, false, false, (i == stepsArr.Length - 1));
+                    AddRotationToHistory(new Rotation(axis, direction, steps, group));
 
                     rotation.Update(0, _data);
                     rotation.Update(0, _data);
@@ -494,7 +494,7 @@ namespace Tortavel.Kubiko.Gameplay
             PuzzleRotation rotation;
             RotationAxis axis;
             RotationAxis previousAxis = RotationAxis.Z;
-            int dir, loops, newdir;
+            int dir, loops;
             int prevdir = (UnityEngine.Random.value > 0.5f) ? -1 : 1;
             
             for (int i=0; i<steps; i++)
@@ -539,16 +539,15 @@ namespace Tortavel.Kubiko.Gameplay
 
                 int[][] groups = _info.Groups(axis);
                 int group = UnityEngine.Random.Range(0, groups.Length);
-                newdir = dir;
-                int steps1 = _info.RotationSteps(axis);
+                int rotationSteps = _info.RotationSteps(axis);
 
                 if(first)
                 {
                     group = groups.Length - 1;
                 }
 
-                rotation = new PuzzleRotation(axis, newdir, steps1, group, groups, _data, false, 1, false, false, (i == steps - 1));
-                AddRotationToHistory(new Rotation(axis, newdir, steps1, group));
+                rotation = new PuzzleRotation(axis, dir, rotationSteps, group, groups, _data, false, 1, false, false, (i == steps - 1));
+                AddRotationToHistory(new Rotation(axis, dir, rotationSteps, group));
 
                 rotation.Update(0, _data);
                 rotation.Update(0, _data);
@@ -697,9 +696,9 @@ namespace Tortavel.Kubiko.Gameplay
         #endregion
 
         #region rotation history
-        private void AddRotationToHistory(Rotation rotations)
+        private void AddRotationToHistory(Rotation rotation)
         {
-            _rotationsHistory.Add(rotations);
+            _rotationsHistory.Add(rotation);
             if (PuzzleRotate != null)
             {
                 PuzzleRotate();

@@ -169,7 +169,7 @@ namespace Tortavel.Kubiko.Gameplay
                     }
 
                     RotationAxis axis;
-                    if ((Mathf.Abs(delta.x) >= Mathf.Abs(delta.y)))
+                    if (Mathf.Abs(delta.x) >= Mathf.Abs(delta.y))
                     {
                         axis = RotationAxis.Y;
                     }
@@ -191,7 +191,7 @@ namespace Tortavel.Kubiko.Gameplay
         {
             RotationAxis axis;
             float position;
-            if ((Mathf.Abs(gesture.deltaPosition.x) >= Mathf.Abs(gesture.deltaPosition.y)))
+            if (Mathf.Abs(gesture.deltaPosition.x) >= Mathf.Abs(gesture.deltaPosition.y))
             {
                 axis = RotationAxis.Y;
                 position = gesture.position.y;
@@ -236,11 +236,11 @@ namespace Tortavel.Kubiko.Gameplay
                 if (axis == RotationAxis.X)
                 {
                     pos.x = fixedPosition;
-                    pos.y = (float)i * (1f / raycastSteps);
+                    pos.y = i * (1f / raycastSteps);
                 }
                 else
                 {
-                    pos.x = (float)i * (1f / raycastSteps);
+                    pos.x = i * (1f / raycastSteps);
                     pos.y = fixedPosition;
                 }
 

@@ -28,7 +28,7 @@ namespace Tortavel.Kubiko.Gameplay.Data
 
 		private List<VoxelsDataRotation> _queuedRotations;
 
-		public VoxelsData(string levelName, LevelData.Format format)
+		public VoxelsData(string filename, LevelData.Format format)
 		{
 			_verticesList = new BetterList<Vector3>();
 			_trianglesList = new BetterList<int>();
@@ -36,11 +36,11 @@ namespace Tortavel.Kubiko.Gameplay.Data
 			MagicaVoxelData data = null;
 			if(format == LevelData.Format.Magica)
 			{
-				data = MagicaVoxelReader.Read(levelName);
+				data = MagicaVoxelReader.Read(filename);
 			}
 			else if(format == LevelData.Format.Qubicle)
 			{
-				data = QubicleReader.Read(levelName);
+				data = QubicleReader.Read(filename);
 			}
 			_size = data.Size;
 			_voxels = new Voxel[_size, _size, _size];
@@ -49,7 +49,7 @@ namespace Tortavel.Kubiko.Gameplay.Data
 			_targetVoxelsRotated180 = new Voxel[_size, _size, _size];
 			_targetVoxelsRotated270 = new Voxel[_size, _size, _size];
 			_voxelsCache = new Voxel[_size * _size];
-			_offset = (float)(_size - 1) * 0.5f;
+			_offset = (_size - 1) * 0.5f;
 			int id = 1;
 			_voxelsCount = 0;
 			foreach(var v in data.Voxels)
@@ -398,7 +398,7 @@ namespace Tortavel.Kubiko.Gameplay.Data
 			if(x + offsetX >= _size) return false;
 			if(y + offsetY >= _size) return false;
 			if(z + offsetZ >= _size) return false;
-			return !(_voxels[x + offsetX, y + offsetY, z + offsetZ] == null);
+			return _voxels[x + offsetX, y + offsetY, z + offsetZ] != null;
 		}
 	}
 }

@@ -17,13 +17,13 @@ namespace Tortavel.Kubiko.Gameplay.Data.Import {
         private static MagicaVoxelData FromMagica(BinaryReader stream) {
             if (defaultPalette == null) {
                 TextAsset file = Resources.Load<TextAsset>("default_palette");
-                Stream sstream = new MemoryStream(file.bytes);
-                BinaryReader ssbr = new BinaryReader(sstream);
+                Stream paletteStream = new MemoryStream(file.bytes);
+                BinaryReader paletteReader = new BinaryReader(paletteStream);
                 defaultPalette = new Color32[256];
                 for (int i = 0; i < 256; i++) {
-                    byte r = ssbr.ReadByte();
-                    byte g = ssbr.ReadByte();
-                    byte b = ssbr.ReadByte();
+                    byte r = paletteReader.ReadByte();
+                    byte g = paletteReader.ReadByte();
+                    byte b = paletteReader.ReadByte();
                     defaultPalette[i] = new Color32(r, g, b, 255);
                 }
             }

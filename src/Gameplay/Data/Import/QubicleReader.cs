@@ -14,10 +14,10 @@ namespace Tortavel.Kubiko.Gameplay.Data.Import {
             TextAsset file = Resources.Load<TextAsset>(filename);
             Stream stream = new MemoryStream(file.bytes);
             BinaryReader br = new BinaryReader(stream);
-            return FromMagica(br);
+            return FromQubicle(br);
         }
 
-        private static MagicaVoxelData FromMagica(BinaryReader stream) {
+        private static MagicaVoxelData FromQubicle(BinaryReader stream) {
             List<MagicaVoxel> voxels = new List<MagicaVoxel>();
             int size = 0;
 
@@ -125,7 +125,7 @@ namespace Tortavel.Kubiko.Gameplay.Data.Import {
                 }
             }
             // Return voxel data
-            return new MagicaVoxelData(voxels.ToArray(), (int)size);
+            return new MagicaVoxelData(voxels.ToArray(), size);
         }
 
         private static Color32 GetColor(uint data) {
