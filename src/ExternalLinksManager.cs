@@ -1,6 +1,5 @@
 using UnityEngine;
 using Tortavel.Kubiko.API;
-using Tortavel.ToolKit;
 
 public class ExternalLinksManager
 {

@@ -68,11 +68,11 @@ namespace Tortavel.Kubiko.Gameplay
 
             if (_puzzle.PlayerRotatons > 0)
             {
-                _ui.ShowHintsButton();
+                _ui.ShowUndoButton();
             }
             else
             {
-                _ui.HideHintsButton();
+                _ui.HideUndoButton();
             }
 
             if (TutorialManager.Instance.DisplayHintSuggestion(_puzzle.Time, _puzzle.PlayerRotatons))

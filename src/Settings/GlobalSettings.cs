@@ -64,8 +64,6 @@ namespace Tortavel.Kubiko.Settings
 			_coinsRewardForVideo = 20;
             _graphicsQualityHigh = true;
 
-            // These fields are set without constructing the reward first. That only compiles if
-            // SharingReward is a value type.
             _rewardForSharingTheGame.Currency = SocialSharingReward.None;
             _rewardForSharingTheGame.Amount = 30;
             _rewardForSharingTheLevel.Currency = SocialSharingReward.None;
@@ -154,8 +152,8 @@ namespace Tortavel.Kubiko.Settings
 		    // The save file name is handed to the API settings here. If the name changes in one
 		    // place only, the two copies no longer match.
 		    _apiSettings.SetiCloudFilename(_saveGameFilename);
-			SimpleSingleton<RateMeController>.Instance.SetEventsDelay(4);
-			SimpleSingleton<RateMeController>.Instance.SetDisplayDelay(TimeSpan.FromDays(1));
+			RateMeController.Instance.SetEventsDelay(4);
+			RateMeController.Instance.SetDisplayDelay(TimeSpan.FromDays(1));
         }
 
         private void SetupGenericBuild()
@@ -165,23 +163,23 @@ namespace Tortavel.Kubiko.Settings
                 "none",
                 "none");
 			
-			SimpleSingleton<APIManager>.Instance.Social.UseAPI(MultipleAPIUseMode.Select,
+			APIManager.Instance.Social.UseAPI(MultipleAPIUseMode.Select,
 			                                                   APIs.Facebook,
 			                                                   APIs.Twitter,
 			                                                   APIs.Email);
-			SimpleSingleton<APIManager>.Instance.Store.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Store.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                   APIs.Generic,
 			                                                   APIs.AppleStoreKit);
-			SimpleSingleton<APIManager>.Instance.Score.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Score.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                   APIs.AppleGameCenter);
-			SimpleSingleton<APIManager>.Instance.Sync.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Sync.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                  APIs.AppleGameCenter);
-			SimpleSingleton<APIManager>.Instance.Analytics.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Analytics.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                      APIs.AppleGameCenter);
 			
 			// Uses the store link from the constructor, because the generic setup never replaces
 			// it.
-			SimpleSingleton<RateMeController>.Instance.SetRateURL(_storeURL);
+			RateMeController.Instance.SetRateURL(_storeURL);
         }
 
         private void SetupIOSAppStoreFreeBuild()
@@ -196,21 +194,21 @@ namespace Tortavel.Kubiko.Settings
 			_storeURL = "https://itunes.apple.com/app/kubiko/id1008362582";
 			_moreGamesURL = "http://itunes.apple.com/app/blueprint-3d/id456244246";
       
-			SimpleSingleton<APIManager>.Instance.Social.UseAPI(MultipleAPIUseMode.Select,
+			APIManager.Instance.Social.UseAPI(MultipleAPIUseMode.Select,
 			                                                   APIs.Email);
-			SimpleSingleton<APIManager>.Instance.Store.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Store.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                   APIs.AppleStoreKit);
-			SimpleSingleton<APIManager>.Instance.Score.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Score.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                   APIs.AppleGameCenter);
-			SimpleSingleton<APIManager>.Instance.Sync.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Sync.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                  APIs.AppleICloud);
-			SimpleSingleton<APIManager>.Instance.Analytics.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Analytics.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                      APIs.UnityAnalytics);
-			SimpleSingleton<APIManager>.Instance.AdsMediation.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.AdsMediation.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                      APIs.HeyZap);
 			
-			SimpleSingleton<RateMeController>.Instance.SetRateURL(_storeURL);
-			SimpleSingleton<RateMeController>.Instance.SetEventsDelay(_demoBuild ? 100 : 4);
+			RateMeController.Instance.SetRateURL(_storeURL);
+			RateMeController.Instance.SetEventsDelay(_demoBuild ? 100 : 4);
         }
 
 		private void SetupGooglePlayBuild()
@@ -229,21 +227,21 @@ namespace Tortavel.Kubiko.Settings
 			// constructor value, and the short share link stays the same on every build.
 			_shareURL = "https://play.google.com/store/apps/details?id=com.tortavel.kubiko";
 
-			SimpleSingleton<APIManager>.Instance.Social.UseAPI(MultipleAPIUseMode.Select,
+			APIManager.Instance.Social.UseAPI(MultipleAPIUseMode.Select,
 			                                                   APIs.Email);
-			SimpleSingleton<APIManager>.Instance.Store.UseAPI(MultipleAPIUseMode.Select,
+			APIManager.Instance.Store.UseAPI(MultipleAPIUseMode.Select,
 				                                              APIs.UnityIAPs);
-			SimpleSingleton<APIManager>.Instance.Score.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Score.UseAPI(MultipleAPIUseMode.OnlyFirst,
 				                                              APIs.GoogleGameServices);
-			SimpleSingleton<APIManager>.Instance.Sync.UseAPI(MultipleAPIUseMode.Select,
+			APIManager.Instance.Sync.UseAPI(MultipleAPIUseMode.Select,
 				                                             APIs.GoogleGameServices);
-			SimpleSingleton<APIManager>.Instance.Analytics.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.Analytics.UseAPI(MultipleAPIUseMode.OnlyFirst,
 			                                                      APIs.UnityAnalytics);
-			SimpleSingleton<APIManager>.Instance.AdsMediation.UseAPI(MultipleAPIUseMode.OnlyFirst,
+			APIManager.Instance.AdsMediation.UseAPI(MultipleAPIUseMode.OnlyFirst,
 				                                                     APIs.HeyZap);
 		      
-			SimpleSingleton<RateMeController>.Instance.SetRateURL(_storeURL);
-			SimpleSingleton<RateMeController>.Instance.SetEventsDelay(_demoBuild ? 100 : 4);
+			RateMeController.Instance.SetRateURL(_storeURL);
+			RateMeController.Instance.SetEventsDelay(_demoBuild ? 100 : 4);
 		}
 
 		/// <summary>

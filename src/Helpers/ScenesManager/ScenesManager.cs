@@ -106,7 +106,7 @@ namespace Tortavel.Kubiko.Helpers.ScenesManager
             // The pack and level are stored first, so gameplay finds them even when the tutorial
             // runs before it.
             FillLevelpackData(levelPackID, levelIndex);
-            if (SimpleSingleton<TutorialManager>.Instance.DisplayGeneralTutorial())
+            if (TutorialManager.Instance.DisplayGeneralTutorial())
             {
                 ShowTutorialScene(GAMEPLAY_SCENE);
             }
@@ -138,7 +138,7 @@ namespace Tortavel.Kubiko.Helpers.ScenesManager
             _nextSceneAfterTutorial = nextSceneAfterTutorial;
 
             // ShowScene saves by default, so this completion mark is saved with the switch.
-            PlayerDataManager.Instance.MarkTutorialAsCompleted(90);
+            PlayerDataManager.Instance.MarkTutorialAsCompleted(TutorialManager.GeneralTutorial);
             ShowScene(TUTORIAL_SCENE);
         }
 
@@ -158,10 +158,6 @@ namespace Tortavel.Kubiko.Helpers.ScenesManager
 
         private void FillLevelpackData(int levelPackID, int levelIndex = 0, bool showOnHomeScreen = false)
         {
-            if (_levelpackData != null)
-            {
-                _levelpackData = null;
-            }
             _levelpackData = new LevelPackData(levelPackID, levelIndex, showOnHomeScreen);
         }
 

@@ -95,7 +95,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
             }
             base.Init();
 
-            SimpleSingleton<APIManager>.Instance.Analytics.LogScreen(LogScreens.Game);
+            APIManager.Instance.Analytics.LogScreen(LogScreens.Game);
         }
 
         protected override void Cycle(float deltaTime)
@@ -126,9 +126,9 @@ namespace Tortavel.Kubiko.UserInterface.Game
 
             _tutorialGroup.HideVisibleTutorial();
 
-            if (SimpleSingleton<TutorialManager>.Instance.DisplaySharingSuggestion())
+            if (TutorialManager.Instance.DisplaySharingSuggestion())
             {
-                StartCoroutine(ShowTutorialWithDelay(3.0f, 3));
+                StartCoroutine(ShowTutorialWithDelay(3.0f, TutorialManager.SharingTutorial));
             }
         }
 
@@ -137,7 +137,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
             _tutorialGroup.Show(tutorial);
         }
 
-        public void ShowHintsButton()
+        public void ShowUndoButton()
         {
             if (!_undoButton.Visible && !_completed)
             {
@@ -145,7 +145,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
             }
         }
 
-        public void HideHintsButton()
+        public void HideUndoButton()
         {
             if (_undoButton.Visible)
             {
@@ -303,7 +303,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
         {
             base.CreateEventListeners();
 
-            SimpleSingleton<APIManager>.Instance.AdsMediation.InterstitialClosed += OnInterstitialClosed;
+            APIManager.Instance.AdsMediation.InterstitialClosed += OnInterstitialClosed;
             AudioManager.Instance.soundStateUpdate += OnSoundStateUpdate;
             AudioManager.Instance.musicStateUpdate += OnSoundStateUpdate;
         }
@@ -312,7 +312,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
         {
             base.RemoveEventListeners();
 
-            SimpleSingleton<APIManager>.Instance.AdsMediation.InterstitialClosed -= OnInterstitialClosed;
+            APIManager.Instance.AdsMediation.InterstitialClosed -= OnInterstitialClosed;
             AudioManager.Instance.soundStateUpdate -= OnSoundStateUpdate;
             AudioManager.Instance.musicStateUpdate -= OnSoundStateUpdate;
         }
@@ -344,7 +344,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
             }
             else
             {
-                SimpleSingleton<APIManager>.Instance.Store.ShowNotEnoughCoinsPopup();
+                APIManager.Instance.Store.ShowNotEnoughCoinsPopup();
             }
         }
 
@@ -371,7 +371,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
 
         private void OnSharingFinishedWithActivityTypeEvent(String media)
         {
-            SimpleSingleton<APIManager>.Instance.Analytics.LogLevelShare(media);
+            APIManager.Instance.Analytics.LogLevelShare(media);
         }
 
         protected override bool OnAndroidBackButton()
@@ -403,19 +403,19 @@ namespace Tortavel.Kubiko.UserInterface.Game
                 return;
             }
 
-            if (SimpleSingleton<RateMeController>.Instance.ShouldDisplayPopup())
+            if (RateMeController.Instance.ShouldDisplayPopup())
             {
-                PopupRateMe popup = SimpleSingleton<RateMeController>.Instance.DisplayPopup(LogScreens.Game);
+                PopupRateMe popup = RateMeController.Instance.DisplayPopup(LogScreens.Game);
                 if (popup != null)
                 {
                     popup.Closed += OnRatePopupClosed;
                 }
             }
-            else if (SimpleSingleton<APIManager>.Instance.AdsMediation.ShouldDisplayBetweenLevelAd() && !skipAds)
+            else if (APIManager.Instance.AdsMediation.ShouldDisplayBetweenLevelAd() && !skipAds)
             {
                 _blockNextLevelButton = true;
                 _processingPopup = PopupManager.Instance.ShowProcessingPopup();
-                SimpleSingleton<APIManager>.Instance.AdsMediation.ShowBetweenLevelAd();
+                APIManager.Instance.AdsMediation.ShowBetweenLevelAd();
             }
             else if (_showNextLevelHandler != null)
             {
@@ -459,7 +459,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
                 Debug.Log("Play audio effect here");
 
                 _photoSplash.alpha = 0.8f;
-                iTween.ValueTo(this.gameObject, iTween.Hash(
+                iTween.ValueTo(gameObject, iTween.Hash(
                     "from", 0.8f,
                     "to", 0.0f,
                     "time", duration,
@@ -550,8 +550,7 @@ namespace Tortavel.Kubiko.UserInterface.Game
             float timer = 1.0f;
             while (timer >= 0.0f)
             {
-                Vector3 pos = hintTransform.localPosition;
-                float percents = pos.y / -70.0f;
+                float percents = hintTransform.localPosition.y / -70.0f;
                 _rotationsLabelHint.alpha = percents;
                 timer -= Time.deltaTime;
                 yield return null;

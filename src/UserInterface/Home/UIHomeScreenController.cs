@@ -118,7 +118,7 @@ namespace Tortavel.Kubiko.UserInterface.Home {
 
 			// Init things after menu start.
 			APIManager.Instance.InitSecondTier ();
-			SimpleSingleton<LockedPacksManager>.Instance.Init ();
+			LockedPacksManager.Instance.Init ();
 		}
 
 		bool isAppTurboUnlockable () {
@@ -360,7 +360,7 @@ namespace Tortavel.Kubiko.UserInterface.Home {
 			yield return new WaitForSeconds(delay);
 			iTween.Stop();
 			if (levelpackID == 0 && levelIndex == 0) {
-				ScenesManager.Instance.ShowTutorialScene("LevelSelection");
+				ScenesManager.Instance.ShowTutorialScene(ScenesManager.LEVEL_SELECTION_SCENE);
 			} else {
 				ScenesManager.Instance.ShowGameplayScene (levelpackID, levelIndex);
 			}

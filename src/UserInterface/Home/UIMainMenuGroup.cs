@@ -1,4 +1,3 @@
-using Tortavel.ToolKit;
 using Tortavel.ToolKit.UserInterface;
 using Tortavel.Kubiko.Settings;
 using Tortavel.Kubiko.API;
@@ -50,7 +49,7 @@ namespace Tortavel.Kubiko.UserInterface.Home
 		/// This starts above the 2 s threshold, so the first Cycle refreshes the login buttons at
 		/// once.
 		/// </summary>
-		private float _lastGoogleCheck = 10.0f;
+		private float _timeSinceGoogleCheck = 10.0f;
 		private bool _loggedIn = true;
 		
 		#endregion
@@ -61,33 +60,33 @@ namespace Tortavel.Kubiko.UserInterface.Home
 		{
 			base.Cycle(deltaTime);
 
-			_lastGoogleCheck += deltaTime;
+			_timeSinceGoogleCheck += deltaTime;
 
 			// Sign-in is polled every 2 seconds. LoggedInToGoogle is always false outside Google
 			// Play builds.
-			if (_lastGoogleCheck > 2.0f)
+			if (_timeSinceGoogleCheck > 2.0f)
 			{
 				UpdateLoginButtons(LoggedInToGoogle, true);
 				
-				_lastGoogleCheck = 0.0f;
+				_timeSinceGoogleCheck = 0.0f;
 			}
 		}
 
 		/// <summary>
-		/// With init true, a signed-in player sees the sync button and not the Google+ button; a
-		/// signed-out player sees the reverse. With init false, both are hidden.
+		/// With visible true, a signed-in player sees the sync button and not the Google+ button; a
+		/// signed-out player sees the reverse. With visible false, both are hidden.
 		/// </summary>
-		private void UpdateLoginButtons(bool loggedIn, bool init)
+		private void UpdateLoginButtons(bool loggedIn, bool visible)
 		{
-			_googlePlusSprite.enabled = (loggedIn) ? false : init;
-			_googlePlusButtonCollider.enabled = (loggedIn) ? false : init;
-			_syncButton.alpha = (!loggedIn || !init) ? 0.0f : 1.0f;
-			_syncButtonCollider.enabled = (!loggedIn) ? false : init;
+			_googlePlusSprite.enabled = !loggedIn && visible;
+			_googlePlusButtonCollider.enabled = !loggedIn && visible;
+			_syncButton.alpha = (!loggedIn || !visible) ? 0.0f : 1.0f;
+			_syncButtonCollider.enabled = loggedIn && visible;
 		}
 
 		public override float Show()
 		{
-			SimpleSingleton<APIManager>.Instance.Analytics.LogScreen(LogScreens.Menu);
+			APIManager.Instance.Analytics.LogScreen(LogScreens.Menu);
 			
 			NGUITools.SetActive(_playButton, true);
 			
@@ -137,7 +136,7 @@ namespace Tortavel.Kubiko.UserInterface.Home
 		{
 			get
 			{
-				return (GoogleBuild) && (SimpleSingleton<APIManager>.Instance.Score.LoggedIn);
+				return GoogleBuild && APIManager.Instance.Score.LoggedIn;
 			}
 		}
 

@@ -1,4 +1,3 @@
-using Tortavel.ToolKit;
 using Tortavel.Kubiko.API;
 
 namespace Tortavel.Kubiko.UserInterface.Popups
@@ -7,13 +6,13 @@ namespace Tortavel.Kubiko.UserInterface.Popups
 	{
 		public void OnRateButtonClick()
 		{
-			SimpleSingleton<RateMeController>.Instance.Rate();
+			RateMeController.Instance.Rate();
 			Hide();
 		}
 
 		public void OnNeverButtonClick()
 		{
-			SimpleSingleton<RateMeController>.Instance.Never();
+			RateMeController.Instance.Never();
 			Hide();
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using Tortavel.Kubiko.Localisation;
-using Tortavel.ToolKit;
 
 namespace Tortavel.Kubiko.Data.GameData.Models
 {

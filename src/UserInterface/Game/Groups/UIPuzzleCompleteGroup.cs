@@ -59,7 +59,7 @@ namespace Tortavel.Kubiko.UserInterface.Game.Groups
         private static int _previousHeaderIndex = -1;
 
         private bool _up;
-        private Coroutine _c;
+        private Coroutine _moveDownCoroutine;
         private int _scoreValue;
         private int _secondsValue;
         private int _rotationsValue;
@@ -89,7 +89,7 @@ namespace Tortavel.Kubiko.UserInterface.Game.Groups
                     _animateScore = false;
                     percents = 1.0f;
                 }
-                _score.text = String.Format("{0:n0}", Mathf.FloorToInt(scoreSpeed - (maxScore - _scoreValue) * percents));
+                _score.text = String.Format("{0:n0}", Mathf.FloorToInt(maxScore - (maxScore - _scoreValue) * percents));
             }
             if (_animateTime)
             {
@@ -130,17 +130,17 @@ namespace Tortavel.Kubiko.UserInterface.Game.Groups
             }
 
             int tries = 0;
-            int uid = 0;
+            int headerIndex = 0;
             bool done = false;
             while (!done && tries < 10)
             {
                 tries++;
-                uid = UnityEngine.Random.Range(0, 4);
-                if (uid != _previousHeaderIndex)
+                headerIndex = UnityEngine.Random.Range(0, 4);
+                if (headerIndex != _previousHeaderIndex)
                 {
-                    string key = "LABEL_LEVEL_COMPLETED_" + uid;
+                    string key = "LABEL_LEVEL_COMPLETED_" + headerIndex;
                     _header.text = LocalisationManager.Instance.Get(key, LocalisationPages.Game);
-                    _previousHeaderIndex = uid;
+                    _previousHeaderIndex = headerIndex;
                     done = true;
                 }
             }
@@ -166,7 +166,7 @@ namespace Tortavel.Kubiko.UserInterface.Game.Groups
             StartCoroutine(HideHeader(duration + 0.5f));
             StartCoroutine(AnimateNextLevelButton(1.25f));
 
-            _c = StartCoroutine(MoveDownWithDelay(duration + 1.5f));
+            _moveDownCoroutine = StartCoroutine(MoveDownWithDelay(duration + 1.5f));
         }
 
         private void MoveDown()
@@ -183,10 +183,10 @@ namespace Tortavel.Kubiko.UserInterface.Game.Groups
 
         public void OnToggleButtonClick()
         {
-            if (_c != null)
+            if (_moveDownCoroutine != null)
             {
-                StopCoroutine(_c);
-                _c = null;
+                StopCoroutine(_moveDownCoroutine);
+                _moveDownCoroutine = null;
             }
             if (_up)
             {

@@ -44,9 +44,9 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 		{
 			_activeButtons.Clear();
 
-			const int x = -192;
-			int x2 = 0;
-			int y = 0;
+			const int firstColumnX = -192;
+			int column = 0;
+			int row = 0;
 			int index = 0;
 			
 			LevelPackData levelpack = GameDataManager.Instance.GetLevelPack(levelpackID);
@@ -61,8 +61,8 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 					{
 						_activeButtons.Add(button);
 						
-						button.transform.localPosition = new UnityEngine.Vector3(128 * x2 + x, -128 * y, 0.0f);
-						x2++;
+						button.transform.localPosition = new UnityEngine.Vector3(128 * column + firstColumnX, -128 * row, 0.0f);
+						column++;
 
 						int levelID = levelpack.GetLevelWithIndex(index).id;
 						
@@ -84,10 +84,10 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 						
 						index++;
 				
-						if (x2 >= 4)
+						if (column >= 4)
 						{
-							x2 = 0;
-							y++;
+							column = 0;
+							row++;
 						}
 					}
 					else

@@ -1,4 +1,3 @@
-using Tortavel.ToolKit;
 using Tortavel.Kubiko.Localisation;
 
 namespace Tortavel.Kubiko.UserInterface.Home.Elements
@@ -35,9 +34,9 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 
 		#region PRIVATE VARIABLES
 
-		private float _x;
+		private float _lastColliderOffsetX;
 
-		private float _width;
+		private float _lastColliderWidth;
 
 		private string _packName;
 
@@ -56,7 +55,7 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 				_button.defaultColor = _button.hover = _button.pressed = _lockedColor;
    				_bodySprite.color = _lockedColor;
    				_label.color = _unlockedColor;
-   				_label.text = SimpleSingleton<LocalisationManager>.Instance.Get("BUTTON_UNLOCK_NOW", LocalisationPages.General);
+   				_label.text = LocalisationManager.Instance.Get("BUTTON_UNLOCK_NOW", LocalisationPages.General);
 				_progressLabel.enabled = false;
 			}
 			else {
@@ -85,12 +84,12 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 		/// </summary>
 		private void Update()
 		{
-			if (_mainCollider.offset.x != _x || _mainCollider.size.x != _width)
+			if (_mainCollider.offset.x != _lastColliderOffsetX || _mainCollider.size.x != _lastColliderWidth)
 			{
 				_secondCollider.offset = new UnityEngine.Vector2(_mainCollider.offset.x, _secondCollider.offset.y);
 				
-				_x = _mainCollider.offset.x;
-				_width = _mainCollider.size.x;
+				_lastColliderOffsetX = _mainCollider.offset.x;
+				_lastColliderWidth = _mainCollider.size.x;
 			}
 		}
 

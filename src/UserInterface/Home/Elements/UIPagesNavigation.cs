@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Tortavel.ToolKit.UserInterface;
 using DarkTonic.MasterAudio;
-using Tortavel.ToolKit;
 
 namespace Tortavel.Kubiko.UserInterface.Home.Elements
 {
@@ -83,7 +82,7 @@ namespace Tortavel.Kubiko.UserInterface.Home.Elements
 			// showing page 0 first is silent.
 			if (_currentIndex != index)
 			{
-				MasterAudio.PlaySound(SimpleSingleton<AudioLibrary>.Instance.SoundGUISwoosh);
+				MasterAudio.PlaySound(AudioLibrary.Instance.SoundGUISwoosh);
 			}
 			
 			for (int i = 0; i < _pages.Count; i++)

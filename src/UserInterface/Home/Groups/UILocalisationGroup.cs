@@ -130,7 +130,7 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups
 			
 			// Analytics receives the lower-case enum name, so LanguageCode.ZH becomes "zh". The
 			// change is logged even when no handler is set.
-			SimpleSingleton<APIManager>.Instance.Analytics.LogLanguageChange(code.ToString().ToLower());
+			APIManager.Instance.Analytics.LogLanguageChange(code.ToString().ToLower());
 		}
 		
 		#endregion

@@ -39,14 +39,14 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 
 		private UIVoxelIconManager _iconManager;
 
-		private Dictionary<int, int> _iconsIndex;
-		private Dictionary<int, int> _packIndex;
-		private Dictionary<int, int> _packIconIndex;
+		private Dictionary<int, int> _packIDByIcon;
+		private Dictionary<int, int> _pageByPackID;
+		private Dictionary<int, int> _iconByPackID;
 
 
 
 		private bool _open;
-		private int _index;
+		private int _pageCount;
 
 		// Handlers
 		private Action _closeHandler;
@@ -59,9 +59,9 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 
 		public void Init (UIVoxelIconManager iconManager) {
 			_iconManager = iconManager;
-			_iconsIndex = new Dictionary<int, int>();
-			_packIndex = new Dictionary<int, int>();
-			_packIconIndex = new Dictionary<int, int>();
+			_packIDByIcon = new Dictionary<int, int>();
+			_pageByPackID = new Dictionary<int, int>();
+			_iconByPackID = new Dictionary<int, int>();
 
 			_levels.Init();
 			_lockedSign.Init(true);
@@ -109,14 +109,14 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 			_closeHandler = CloseHandler;
 			_puzzleSelectHandler = PuzzleSelectHandler;
 
-			int currentIconIndex = (levelpackID != -1) ? _packIconIndex[levelpackID] : 2;
+			int currentIconIndex = (levelpackID != -1) ? _iconByPackID[levelpackID] : 2;
 			_iconManager.ShowIcon(currentIconIndex, open);
 
 			_navigation.Show();
 			_navigation.OnShowPage += OnNavigationShowPage;
 
 			float delay = Show();
-			ShowLevelPackInfo(_iconsIndex[_iconManager.IconIndex]);
+			ShowLevelPackInfo(_packIDByIcon[_iconManager.IconIndex]);
 
 
 			if (levelpackID == tutorialID) {
@@ -176,23 +176,23 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 				} else {
 					_iconManager.ShowPreviousIcon();
 				}
-				ShowLevelPackInfo(_iconsIndex[_iconManager.IconIndex]);
+				ShowLevelPackInfo(_packIDByIcon[_iconManager.IconIndex]);
 			}
 		}
 
 		private void OnNavigationShowPage (int index) {
 			int levelPackID = -1;
-			foreach (KeyValuePair<int, int> keyValue in _packIndex) {
+			foreach (KeyValuePair<int, int> keyValue in _pageByPackID) {
 				if (keyValue.Value == index) {
 					levelPackID = keyValue.Key;
 				}
 			}
 
 			if (levelPackID > -1) {
-				foreach (KeyValuePair<int, int> keyValue in _iconsIndex) {
+				foreach (KeyValuePair<int, int> keyValue in _packIDByIcon) {
 					if (keyValue.Value == levelPackID) {
 						_iconManager.ShowIcon(keyValue.Key, false);
-						ShowLevelPackInfo(_iconsIndex[_iconManager.IconIndex]);
+						ShowLevelPackInfo(_packIDByIcon[_iconManager.IconIndex]);
 						break;
 					}
 				}
@@ -200,7 +200,7 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 		}
 
 		private void OnPuzzleSelect (int index) {
-			if (_puzzleSelectHandler != null) _puzzleSelectHandler(_iconsIndex[_iconManager.IconIndex], index);
+			if (_puzzleSelectHandler != null) _puzzleSelectHandler(_packIDByIcon[_iconManager.IconIndex], index);
 		}
 
 		private void OnLevelPackUnlock (int id) {
@@ -237,7 +237,7 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 			}
 
 
-			_navigation.ShowPage(_packIndex[id]);
+			_navigation.ShowPage(_pageByPackID[id]);
 			_levelPackButton.SetPackName(levelpackName);
 			_levelPackButton.SetProgress(levelpackProgress);
 
@@ -261,9 +261,9 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 
 		private int CreateLevelPackButton (string icon, int id) {
 			int iconIndex = _iconManager.CreateIcon(icon);
-			_iconsIndex.Add(iconIndex, id);
-			_packIndex.Add(id, _index++);
-			_packIconIndex.Add(id, iconIndex);
+			_packIDByIcon.Add(iconIndex, id);
+			_pageByPackID.Add(id, _pageCount++);
+			_iconByPackID.Add(id, iconIndex);
 			return 1;
 		}
 
@@ -288,14 +288,14 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 		}
 		public void OnNextPageButtonClick () {
 			_iconManager.ShowNextIcon();
-			ShowLevelPackInfo(_iconsIndex[_iconManager.IconIndex]);
+			ShowLevelPackInfo(_packIDByIcon[_iconManager.IconIndex]);
 		}
 		public void OnPreviousPageButtonClick () {
 			_iconManager.ShowPreviousIcon();
-			ShowLevelPackInfo(_iconsIndex[_iconManager.IconIndex]);
+			ShowLevelPackInfo(_packIDByIcon[_iconManager.IconIndex]);
 		}
 		public void OnPuzzlePackButtonClick (bool instant = false) {
-			int id = _iconsIndex[_iconManager.IconIndex];
+			int id = _packIDByIcon[_iconManager.IconIndex];
 
 			// Check if state is locked
 			if (LockedPacksManager.Instance.IsLevelPackLocked(id)) {
@@ -323,7 +323,7 @@ namespace Tortavel.Kubiko.UserInterface.Home.Groups {
 				_navigation.Hide();
 				_iconManager.OpenIcon(instant);
 				_iconManager.PlayPressAnimation();
-				_levels.Show(_iconsIndex[_iconManager.IconIndex], OnPuzzleSelect);
+				_levels.Show(_packIDByIcon[_iconManager.IconIndex], OnPuzzleSelect);
 				_open = true;
 			}
 		}
